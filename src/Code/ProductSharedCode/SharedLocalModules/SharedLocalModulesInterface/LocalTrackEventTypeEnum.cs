@@ -1,0 +1,12 @@
+using System.Reflection;
+
+namespace Torrimex.Navsuite.SharedLocalModules
+{
+    [Obfuscation(Feature = "renaming")]
+    public enum LocalTrackEventTypeEnum
+    {
+        Add,
+        Remove,
+        UpdateDialog
+    }
+}

@@ -1,0 +1,11 @@
+using System.Reflection;
+
+namespace Torrimex.Navsuite.SharedLocalModules
+{
+    [Obfuscation(Feature = "renaming")]
+    public enum RadarBrushes
+    {
+        Common,
+        WhiteTransparent
+    }
+}

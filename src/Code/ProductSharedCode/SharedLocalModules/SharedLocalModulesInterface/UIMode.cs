@@ -1,0 +1,10 @@
+namespace Torrimex.Navsuite.SharedLocalModules
+{
+    //used in RadarUI
+    public enum UIMode
+    {
+        Menu,
+        Pane,
+        Dvd
+    }
+}

@@ -1,0 +1,13 @@
+using System.Reflection;
+
+namespace Torrimex.Navsuite.SharedLocalModules
+{
+    // used in both
+    [Obfuscation(Feature = "renaming")]
+    public enum VesselGraphics
+    {
+        None,
+        Boat,
+        Compass
+    }
+}

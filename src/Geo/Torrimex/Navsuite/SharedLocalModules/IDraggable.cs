@@ -1,0 +1,8 @@
+namespace Torrimex.Navsuite.SharedLocalModules
+{
+    public interface IDraggable
+    {
+        bool IsDraggable { get; set; }
+    }
+
+}

@@ -1,0 +1,11 @@
+using System.Reflection;
+
+namespace Torrimex.Navsuite.SharedLocalModules
+{
+    [Obfuscation(Feature = "renaming")]
+    public interface IFilter<T>
+    {
+        void NextFilter(IFilter<T> next);
+        bool Filter(T item);
+    }
+}
