@@ -1,6 +1,6 @@
 using System;
 using Torrimex.Navsuite.UICanvas;
-using Torrimex.Navsuite.UICanvas.Layer;
+using static Torrimex.Navsuite.UICanvas.Layer;
 
 namespace Torrimex.Navsuite.SharedLocalModules
 {

@@ -462,6 +462,18 @@ namespace Torrimex.Navsuite.SharedLocalModules
             }
         }
 
+        public ChartPalette ChartPalette
+        {
+            get
+            {
+                return ChartPalette.Normal;
+            }
+            set
+            {
+                ThrowException();
+            }
+        }
+
         #endregion
 
         private void ThrowException()

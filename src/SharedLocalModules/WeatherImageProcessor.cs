@@ -16,6 +16,22 @@ namespace Torrimex.Navsuite.SharedLocalModules
     /// </summary>
     public abstract class WeatherImageProcessor : IWeatherOverlayProcessor, IWeatherObserver, IColorTransformationRules, IDisposable
     {
+        /// <summary>
+        /// Canvas pen set indices of the surface analysis items (the pens before the lightning one, 31).
+        /// </summary>
+        public enum WeatherItemColor
+        {
+            COLD_FRONT = 22,
+            OCCLUDED_FRONT,
+            NEUTRAL_FRONT,
+            WARM_FRONT,
+            TROPICAL_FRONT,
+            ISOBAR_LABEL,
+            LA_LABEL,
+            HA_LABEL,
+            STORM_LABEL
+        }
+
         #region Constructors
 
         /// <summary>

@@ -5,16 +5,6 @@ using Torrimex.Navsuite.Geo;
 
 namespace Torrimex.Navsuite.SharedLocalModules.AIS
 {
-    public interface IAISRemoteShipState
-    {
-        bool FailedToRaiseAlarm { get; set; }
-        bool IsInGZ { get; set; }
-        bool IsActive { get;}
-        bool IsLost { get;}
-        bool IsGone { get;}
-        bool IsDangerous { get;}
-    }
-
     public class AISRemoteShipState : IAISRemoteShipState
     {
         protected IAISRemoteShipInfo _Ship;

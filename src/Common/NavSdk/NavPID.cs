@@ -360,6 +360,15 @@ namespace NavSdk
         NAV_WAVE_DIRECTION_96_HOUR_PRODUCT_ID = 0x000000B9,
 
         /// <summary>
+        /// First (current) product of each forecast series: a forecast's product ID is at its offset from it.
+        /// </summary>
+        NAV_SURFACE_PRODUCT_ID = NAV_SURFACE_0_HOURS_PRODUCT_ID,
+        NAV_WINDS_PRODUCT_ID = NAV_WINDS_0_HOUR_PRODUCT_ID,
+        NAV_WAVE_HEIGHTS_PRODUCT_ID = NAV_WAVE_HEIGHTS_0_HOUR_PRODUCT_ID,
+        NAV_WAVE_PERIOD_PRODUCT_ID = NAV_WAVE_PERIOD_0_HOUR_PRODUCT_ID,
+        NAV_WAVE_DIRECTION_PRODUCT_ID = NAV_WAVE_DIRECTION_0_HOUR_PRODUCT_ID,
+
+        /// <summary>
         /// All know Product IDs.
         /// </summary>
         NAV_ALL_PRODUCTS = 0x000000FF,

@@ -9,7 +9,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
   [Serializable]
   public class LocalMultiUserObjectEventArgs : PublishableEventArgs
   {
-    public LocalMultiUserObjectEventArgs(Guid[] ids, LocalUserObjectEventTypeEnum type, string settingsID)
+    public LocalMultiUserObjectEventArgs(Guid[] ids, LocalUserObjectEventTypeEnum type, string settingsID = null)
       : base(new object[] { ids, type, settingsID })
     { }
   }

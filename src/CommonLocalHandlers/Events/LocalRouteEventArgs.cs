@@ -10,7 +10,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
   [Serializable]
   public class LocalRouteEventArgs : PublishableEventArgs
   {
-    public LocalRouteEventArgs(Guid id, LocalRouteEventTypeEnum type, string settingsID)
+    public LocalRouteEventArgs(Guid id, LocalRouteEventTypeEnum type, string settingsID = null)
       : base(new object[] { id, type, settingsID })
     { }
   }

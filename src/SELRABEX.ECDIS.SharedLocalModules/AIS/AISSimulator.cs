@@ -102,7 +102,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
                                         // add some messages
                                         AISSafetyRelatedBroadcastMessageData messageInfo = new AISSafetyRelatedBroadcastMessageData();
                                         messageInfo.AISMessageId = (byte)i;
-                                        messageInfo.SourceID = aService.UserID;
+                                        messageInfo.SourceID = (int)aService.UserID;
                                         messageInfo.SafetyRelatedText = _Messages[i];
                                         messageInfo.AISTransceiverInformation = AISTransceiverInformation.CHANNEL_A_VDL_TRANSMISSION;
                                         messageInfo.AISRepeatIndicator = AISRepeatIndicator.DEFAULT;

@@ -13,6 +13,9 @@ namespace Torrimex.Navsuite.SharedLocalModules
 		private bool _TwoShades;
 		private bool _SafeSoundings;
 		private bool _SafeContour;
+		private bool _SafeContourOnly;
+		private bool _Soundings;
+		private ChartPalette _ChartPalette;
 		private bool _LightsInfo;
 		private bool _LightSectorsOn;
 		private bool _LatLonGrid;
@@ -53,6 +56,9 @@ namespace Torrimex.Navsuite.SharedLocalModules
 			s2.TwoShades = s1.TwoShades;
 			s2.SafeSoundings = s1.SafeSoundings;
 			s2.SafeContour = s1.SafeContour;
+			s2.SafeContourOnly = s1.SafeContourOnly;
+			s2.Soundings = s1.Soundings;
+			s2.ChartPalette = s1.ChartPalette;
 			s2.LightsInfo = s1.LightsInfo;
 			s2.LightSectorsOn = s1.LightSectorsOn;
 			s2.LatLonGrid = s1.LatLonGrid;
@@ -152,6 +158,24 @@ namespace Torrimex.Navsuite.SharedLocalModules
 		{
 			get{return _SafeContour;}
 			set{_SafeContour=value;}
+		}
+
+		public bool SafeContourOnly
+		{
+			get{return _SafeContourOnly;}
+			set{_SafeContourOnly=value;}
+		}
+
+		public bool Soundings
+		{
+			get{return _Soundings;}
+			set{_Soundings=value;}
+		}
+
+		public ChartPalette ChartPalette
+		{
+			get{return _ChartPalette;}
+			set{_ChartPalette=value;}
 		}
 
 		public bool LightsInfo

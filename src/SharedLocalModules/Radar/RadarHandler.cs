@@ -18,6 +18,7 @@ using Torrimex.Toolkit.DisposableBase;
 using Torrimex.Toolkit.SettingsLoader;
 using Torrimex.Toolkit.SettingsPanel;
 using System.Configuration;
+using SettingAttribute = Torrimex.Toolkit.SettingsPanel.SettingAttribute;
 using Torrimex.Navsuite.CommandQueue;
 using Torrimex.Navsuite.RadarCommands;
 using System.Text;

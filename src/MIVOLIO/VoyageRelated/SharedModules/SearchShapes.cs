@@ -2,7 +2,7 @@ using System;
 using Torrimex.Navsuite.Geo;
 using Torrimex.Navsuite.UICanvas;
 using Quasaren.Navsuite.Common.ServicePluginInterfaces;
-using Torrimex.Navsuite.UICanvas.Layer;
+using static Torrimex.Navsuite.UICanvas.Layer;
 using Torrimex.Navsuite.Common.ServicePluginInterfaces;
 using Torrimex.Navsuite.RadarServer;
 using Torrimex.Navsuite.EventMediatorPublishableEvents.EventFacetsNearOwnPosition;

@@ -1,7 +1,7 @@
 using Torrimex.Navsuite.Geo;
 using Torrimex.Navsuite.UICanvas;
 using Quasaren.Navsuite.Common.ServicePluginInterfaces;
-using Torrimex.Navsuite.UICanvas.Layer;
+using static Torrimex.Navsuite.UICanvas.Layer;
 using Torrimex.Navsuite.Common.ServicePluginInterfaces;
 using Torrimex.Navsuite.RadarServer;
 using Torrimex.Navsuite.EventMediatorPublishableEvents.EventFacetsNearOwnPosition;

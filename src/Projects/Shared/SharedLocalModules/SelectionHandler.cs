@@ -11,6 +11,8 @@ using System.Reflection;
 
 namespace Torrimex.Navsuite.SharedLocalModules
 {
+    using UserObjects = Torrimex.Navsuite.SharedLocalModules; // UserObject is this assembly's, not Torrimex.Navsuite.UserObjects
+
     public class SelectionHandler : SharedModule
     {
         private Guid _Edited;

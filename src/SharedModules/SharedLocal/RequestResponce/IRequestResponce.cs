@@ -7,6 +7,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.RequestResponce {
 	public enum RequestResponceStatusEnum {
 		Idle,
 		Busy,
+		RequestSent,
 	} // enum 
 
 

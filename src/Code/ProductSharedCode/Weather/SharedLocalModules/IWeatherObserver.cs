@@ -1,5 +1,5 @@
 using System;
-using Torrimex.NavSdk;
+using NavSdk;
 
 namespace Torrimex.Navsuite.SharedLocalModules {
 

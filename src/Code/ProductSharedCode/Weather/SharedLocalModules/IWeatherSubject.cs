@@ -1,4 +1,4 @@
-using Torrimex.NavSdk;
+using NavSdk;
 
 namespace Torrimex.Navsuite.SharedLocalModules {
     /// <summary>

@@ -9,7 +9,7 @@ using Torrimex.Toolkit.SettingsLoader;
 
 namespace Torrimex.Navsuite.SharedLocalModules
 {
-    public class RadarLocalSettingsLoader : SettingsLoader
+    public class RadarLocalSettingsLoader : Torrimex.Toolkit.SettingsLoader.SettingsLoader
     {
         public RadarLocalSettingsLoader()
             : base()

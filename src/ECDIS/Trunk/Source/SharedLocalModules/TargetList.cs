@@ -213,7 +213,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 }
 
                 this[key].Position = Pos;
-                UpdateHistory(key, this[key].StateType == TargetState.Search ? null : (GlobePoint?)Pos);   // Append to endo of History
+                UpdateHistory(key, this[key].StateType == TargetEnum.Search ? null : (GlobePoint?)Pos);   // Append to endo of History
             }
 
         }

@@ -64,6 +64,11 @@ namespace Torrimex.Navsuite.SharedLocalModules
         /// depth which can be easily identified
         /// </summary>
         bool SafeContour { get; set; }
+
+        /// <summary>
+        /// Whether we want to show the safety contour only
+        /// </summary>
+        bool SafeContourOnly { get; set; }
         
         /// <summary>
         /// If we want to show the description for the lights
@@ -84,6 +89,11 @@ namespace Torrimex.Navsuite.SharedLocalModules
         /// Whether we want to show safe depth which user defined
         /// </summary>
         bool SafeSoundings { get; set; }
+
+        /// <summary>
+        /// Whether we want to show the soundings
+        /// </summary>
+        bool Soundings { get; set; }
 
         /// <summary>
         /// Whether we want to display the charts bounddaries

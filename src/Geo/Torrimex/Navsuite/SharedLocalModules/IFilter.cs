@@ -54,19 +54,6 @@ namespace Torrimex.Navsuite.SharedLocalModules
         bool ShowTrackPoints { get; }
     }
 
-    public interface ILayerController
-    {
-        /// <summary>
-        /// Doubles as a deserializer, as this is the best way to achieve it.
-        /// </summary>
-        void CreateLayers();
-
-        void InitLayers();
-
-        void SaveState();
-        void RestoreState();
-    }
-
     public interface ILayerCanvasHandler
     {
         List<Canvas> CanvasList { get; }

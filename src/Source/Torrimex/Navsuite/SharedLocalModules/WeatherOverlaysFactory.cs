@@ -1,7 +1,7 @@
 using Torrimex.Navsuite.UICanvas;
 using System.Reflection;
 using System;
-using WeatherCommon;
+using static Torrimex.Navsuite.SharedLocalModules.WeatherCommon;
 
 namespace Torrimex.Navsuite.SharedLocalModules
 {

@@ -6,7 +6,7 @@ using System.IO;
 using Torrimex.Navsuite.DataCommon;
 using Torrimex.Navsuite.EventMediatorPublishableEvents;
 
-using SerializationUtility;
+using Torrimex.Navsuite.SerializationUtility;
 using System.Linq;
 using System.Collections;
 

@@ -18,8 +18,6 @@ using Torrimex.Navsuite.SetupProperties;
 
 namespace Torrimex.Navsuite.SharedLocalModules.AIS
 {
-    public delegate void AISUpdateDelegate(object sender, AISUpdateDataEventArgs e);
-    public delegate void AISUpdateSafetyMessageDelegate(object sender, AISUpdateSafetyMessageEventArgs e);
 
     public class AISHandler : DisposableBase, ISharedModule, Torrimex.Navsuite.ServerStatusTracking.IMasterAvailabilityHandler
         , ILayerCanvasHandler, IAISSettings, IAISLocalSettings, IAISGlobalSettings

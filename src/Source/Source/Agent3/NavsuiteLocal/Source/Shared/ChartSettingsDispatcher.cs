@@ -127,6 +127,9 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 case "ShowMarpaTargetData":
                     settings.ShowMarpaTargetData = (bool)val;
                     break;
+                case "ChartPalette":
+                    settings.ChartPalette = (ChartPalette)val;
+                    break;
                 default:
                     throw new Exception("No handler for property + " + propertyName);
             }
@@ -218,7 +221,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 
         public VesselGraphics VesselGraphics { get { throw new ApplicationException(); } set { Publish(value, "VesselGraphics"); } }
 
-        public Torrimex.Navsuite.Fusion.Orientation Orientation { get { throw new ApplicationException(); } set { Publish(value, "Orientation"); } }
+        public Orientation Orientation { get { throw new ApplicationException(); } set { Publish(value, "Orientation"); } }
 
         public VesselOffsetEnum VesselOffset { get { throw new ApplicationException(); } set { Publish(value, "VesselOffset"); } }
 
@@ -267,5 +270,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
         public bool GMDSSAreas { get { throw new ApplicationException(); } set { Publish(value, "GMDSSAreas"); } }
 
         public bool ShowMarpaTargetData { get { throw new ApplicationException(); } set { Publish(value, "ShowMarpaTargetData"); } }
+
+        public ChartPalette ChartPalette { get { throw new ApplicationException(); } set { Publish(value, "ChartPalette"); } }
     }
 }

@@ -1,0 +1,5 @@
+// Stand-in for the host's Torrimex.Navsuite.Common.TraceListenerUtilities namespace.
+namespace Torrimex.Navsuite.Common.TraceListenerUtilities
+{
+  internal static class PlaceholderMarker { }
+}
