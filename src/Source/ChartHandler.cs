@@ -782,13 +782,13 @@ namespace Torrimex.Navsuite.SharedLocalModules
             if (_Database != null)
             {
                 _CM93Manager.RemoveDatabase(_Database.Name);
-                totalReleaseObject += Marshal.FinalReleaseComObject(_Database);
+                if (Marshal.IsComObject(_Database)) totalReleaseObject += Marshal.FinalReleaseComObject(_Database);
                 _Database = null;
             }
 
             if (_SupDataManager != null)
             {
-                totalReleaseObject += Marshal.FinalReleaseComObject(_SupDataManager);
+                if (Marshal.IsComObject(_SupDataManager)) totalReleaseObject += Marshal.FinalReleaseComObject(_SupDataManager);
                 _SupDataManager = null;
             }
 

@@ -161,7 +161,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 				_GeoMultiDB.RemoveDatabase(_DBIndex);
 
 				// Release COM object
-                Marshal.FinalReleaseComObject(_GeoMultiDB);
+                if (Marshal.IsComObject(_GeoMultiDB)) Marshal.FinalReleaseComObject(_GeoMultiDB);
 				_GeoMultiDB = null;
 			}
 		}
