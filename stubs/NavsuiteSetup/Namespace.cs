@@ -1,4 +1,5 @@
-// Stand-in for the host's Torrimex.Navsuite.NavsuiteSetup namespace.
+// Stand-in for the host's Torrimex.Navsuite.NavsuiteSetup namespace: src imports it but uses none of its types,
+// so it holds only this marker type (a namespace exists in an assembly only through a type).
 namespace Torrimex.Navsuite.NavsuiteSetup
 {
   internal static class PlaceholderMarker { }
