@@ -348,6 +348,33 @@ namespace Torrimex.Navsuite.SimNetInterface
       }
     }
 
+    // What the bus would transmit, read back (the library puts it on the bus).
+    public static int lGetTxBitVar(ushort var)
+    {
+      lock (_Sync)
+      {
+        int value;
+        return _TxValues.TryGetValue(var, out value) ? value : 0;
+      }
+    }
+
+    public static byte ubGetTxStatusVar(ushort var)
+    {
+      lock (_Sync)
+      {
+        return Get(_TxStatus, var);
+      }
+    }
+
+    public static byte[] GetForegByteVar(ushort var)
+    {
+      lock (_Sync)
+      {
+        byte[] value;
+        return _ForegBytes.TryGetValue(var, out value) ? (byte[])value.Clone() : null;
+      }
+    }
+
     public static void EnableSource(ushort source, byte status)
     {
       lock (_Sync)
