@@ -54,5 +54,11 @@ namespace CMapSDKInterop.CMGeo3DView
     {
       _Properties[property] = value;
     }
+
+    public object GetProperty(eCM93Geo3DViewProperties property)
+    {
+      object value;
+      return _Properties.TryGetValue(property, out value) ? value : null;
+    }
   }
 }
