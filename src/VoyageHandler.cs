@@ -91,7 +91,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
                   if (id != Guid.Empty)
                   {
                       SharedModuleManager.RouteHandler.RetrieveRoutes(
-                            Torrimex.Navsuite.RoutesTracks.RouteQueryType.ID, id);
+                            Torrimex.Navsuite.RoutesTracks.RouteQueryType.ByID, id);
                       route = SharedModuleManager.RouteHandler.Route(id);
                       if (route != null)
                       {

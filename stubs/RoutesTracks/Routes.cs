@@ -17,7 +17,6 @@ namespace Torrimex.Navsuite.RoutesTracks
   {
     All,
     ByID,
-    ID = ByID,
     WithinArea
   }
 

@@ -97,7 +97,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.PositionGen
 
 			double sog = double.Parse( g["SOG"].Value );
 			double cog = double.Parse( g["COG"].Value );
-			Vector courseSpeed = new Vector( cog, sog );
+			Vector courseSpeed = new Vector( Angle.Deg( cog ), Speed.Knots( sog ) );
 			Vector headingSpeed = _Heading.InDeg == _Uninitialized ? courseSpeed : new Vector( _Heading, courseSpeed.Speed );
 			double magVar = double.Parse( g["MagVar"].Value );
 			if( g["MagEW"].Value == "W" ) magVar = -magVar;
