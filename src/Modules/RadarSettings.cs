@@ -638,7 +638,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
             {
                 if (_EBLVRM2OffsetEnabled == value) return;
                 _EBLVRM2OffsetEnabled = value;
-                _Updater.Update("EBLVRM1OffsetEnabled",value.ToString());
+                _Updater.Update("EBLVRM2OffsetEnabled",value.ToString());
             }
         }
 
@@ -793,10 +793,10 @@ namespace Torrimex.Navsuite.SharedLocalModules
 					EBL1AngleInDeg = Convert.ToDouble(settings.GetValue("EBL1AngleInDeg"));
 					EBL2AngleInDeg = Convert.ToDouble(settings.GetValue("EBL2AngleInDeg"));
 					VRM1DistanceInM = Convert.ToDouble(settings.GetValue("VRM1DistanceInM"));
-					VRM2DistanceInM = Convert.ToDouble(settings.GetValue("VRM1DistanceInM"));
+					VRM2DistanceInM = Convert.ToDouble(settings.GetValue("VRM2DistanceInM"));
 
 					EBLVRM1OffsetEnabled = Convert.ToBoolean(settings.GetValue("EBLVRM1OffsetEnabled"));
-					EBLVRM2OffsetEnabled = Convert.ToBoolean(settings.GetValue("EBLVRM1OffsetEnabled"));
+					EBLVRM2OffsetEnabled = Convert.ToBoolean(settings.GetValue("EBLVRM2OffsetEnabled"));
 
 					EBLVRM1OffsetAngleInDeg = Convert.ToDouble(settings.GetValue("EBLVRM1OffsetAngleInDeg"));
 					EBLVRM1OffsetDistanceInM = Convert.ToDouble(settings.GetValue("EBLVRM1OffsetDistanceInM"));
@@ -847,10 +847,10 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 EBL1AngleInDeg = Convert.ToDouble(settings.GetDefaultValue("EBL1AngleInDeg"));
                 EBL2AngleInDeg = Convert.ToDouble(settings.GetDefaultValue("EBL2AngleInDeg"));
                 VRM1DistanceInM = Convert.ToDouble(settings.GetDefaultValue("VRM1DistanceInM"));
-                VRM2DistanceInM = Convert.ToDouble(settings.GetDefaultValue("VRM1DistanceInM"));
+                VRM2DistanceInM = Convert.ToDouble(settings.GetDefaultValue("VRM2DistanceInM"));
 
                 EBLVRM1OffsetEnabled = Convert.ToBoolean(settings.GetDefaultValue("EBLVRM1OffsetEnabled"));
-                EBLVRM2OffsetEnabled = Convert.ToBoolean(settings.GetDefaultValue("EBLVRM1OffsetEnabled"));
+                EBLVRM2OffsetEnabled = Convert.ToBoolean(settings.GetDefaultValue("EBLVRM2OffsetEnabled"));
 
                 EBLVRM1OffsetAngleInDeg = Convert.ToDouble(settings.GetDefaultValue("EBLVRM1OffsetAngleInDeg"));
                 EBLVRM1OffsetDistanceInM = Convert.ToDouble(settings.GetDefaultValue("EBLVRM1OffsetDistanceInM"));

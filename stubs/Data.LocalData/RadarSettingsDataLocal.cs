@@ -20,7 +20,11 @@ namespace Torrimex.Navsuite.Data.LocalData
         { "PPIOffsetAngleInDeg", "0" }, { "PPIOffsetDistanceInM", "0" }, { "TargetDetails", "True" },
         { "CPAGraphic", "True" }, { "TargetHistory", "True" }, { "ShowSafeRing", "False" },
         { "TargetType", "0" }, { "TargetTrailEnabled", "False" }, { "TargetTrailValue", "0" },
-        { "TargetExpansionEnabled", "False" }
+        { "TargetExpansionEnabled", "False" },
+        // read by RadarHandler (RadarLocalSettingsLoader), with the values it has when not loaded
+        { "InstrumentedRangeInside", "True" }, { "RangeBlocked", "False" }, { "RangeInMetersBy10", "False" },
+        { "SimulateRangeHeighLimit", "40000" }, { "SimulateRangeLowLimit", "0" }, { "RangeHeighLimit", "144000" },
+        { "RangeLowLimit", "0" }, { "TestMode", "False" }, { "RangeFactor", "2.5" }, { "OneSweepTime", "2000" }
       })
     {
     }

@@ -1,7 +1,8 @@
 // Stand-in for the host's Torrimex.Toolkit.SettingsPanel SettingsManager: keeps the [Setting]
-// properties of registered objects. Register loads their stored values, Unregister stores their
-// current values, in an XML file (Settings.xml) in the folder named by the appSetting
-// "SettingsFolder" (default: a "Settings" folder beside the program). Values are kept as strings,
+// properties of registered objects. Register sets their stored values (where they differ from the
+// current ones), Unregister stores their current values, in an XML file (Settings.xml) in the
+// folder named by the appSetting "SettingsFolder" (default: a "Settings" folder beside the
+// program). Values are kept as strings,
 // converted with the conversions added by AddConversion, else by enum parsing, IConvertible or the
 // type's TypeConverter (invariant culture).
 using System;
@@ -75,7 +76,7 @@ namespace Torrimex.Toolkit.SettingsPanel
           try
           {
             object value;
-            if (FromString(text, p.PropertyType, out value))
+            if (FromString(text, p.PropertyType, out value) && !Equals(value, p.GetValue(owner, null)))
             {
               p.SetValue(owner, value, null);
             }

@@ -2796,6 +2796,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 			this._RadarSetup = newValue;
 
 			if (oldvalue.Range != newValue.Range) PublishRangeChangedLocally();
+			if (oldvalue.CoarseTune != newValue.CoarseTune) OnCoarseTuneChanged();
 			if (oldvalue.ControlFTC != newValue.ControlFTC) OnControlFTCChanged();
 
 

@@ -184,7 +184,7 @@ using Torrimex.Navsuite.ServerStatusTracking;
 				else
 				{
 					_Receiver.Stop();
-    			IsListening = false;
+    			_IsListening = false;
 				}
 			}
 		}
