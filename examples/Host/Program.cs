@@ -23,6 +23,7 @@ namespace Host
         Console.WriteLine("Running; press Enter to stop.");
         Console.ReadLine();
       }
+      Canvas.Center = SharedModuleManager.VoyageHandler.Position;   // the chart view follows own ship
       Canvas.SavePng("canvas.png");
       Console.WriteLine("Canvas saved to canvas.png; spokes processed: " + Ppi.SpokesProcessed);
       Stop();

@@ -1,5 +1,6 @@
 // Stand-in for the host's Torrimex.Navsuite.Data.GlobalData.RadarTargets: the cached radar targets table
-// (one row per tracked target, fields as in the radar server's TrackedTarget, position in radians).
+// (one row per tracked target, fields as in the radar server's TrackedTarget, position in radians),
+// kept by the radar server side stand-in (RadarServer.TargetsTable).
 using System;
 using System.Data;
 using Torrimex.Navsuite.DataCaching;
@@ -13,6 +14,8 @@ namespace Torrimex.Navsuite.Data.GlobalData.RadarTargets
       DataSetName = GetType().Name;
       Targets = new TargetsDataTable();
       Tables.Add(Targets);
+      // The radar server side keeps it from the tracked target records.
+      Torrimex.Navsuite.RadarServer.TargetsTable.Keep();
     }
 
     public TargetsDataTable Targets { get; }
