@@ -37,7 +37,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Nmea2000
             {
                 //variable bit protocol
                 char[] safetySafetyRelatedTextChars = new char[len - 2];
-                for (int i = 0; i < len - 2; i++)
+                for (int i = 0; i < (bitFixed ? len - 2 : (len - 2) / 2); i++)
                 {
                     if (bitFixed)
                     {
@@ -46,7 +46,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Nmea2000
                     else
                     {
                         //string is unicode
-                        safetySafetyRelatedTextChars[i] = (char)((dataField[13 + i + 1] << 8) | dataField[13 + i]);
+                        safetySafetyRelatedTextChars[i] = (char)((dataField[13 + 2 * i + 1] << 8) | dataField[13 + 2 * i]);
                     }
                 }
                 data.SafetyRelatedText = new string(safetySafetyRelatedTextChars).Replace("\0", "").Trim();
