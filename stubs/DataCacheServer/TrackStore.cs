@@ -123,7 +123,8 @@ namespace Torrimex.Navsuite.DataCacheServer
         TrackStore.Active = t.Header.ID;
         TrackStore.Raise(TrackEventType.Created, t.Header.ID, t.Header.Name);
         TrackStore.Raise(TrackEventType.Started, t.Header.ID, t.Header.Name);
-        TrackStore.Record(VoyageEngine.Position, TrackPointCause.Position, true);
+        // Its first point is the next position: the handlers load the points on Created, so a
+        // point recorded here would reach them twice (loaded, then as RecordedTrackPoint).
         return t.Header.ID;
       }
       if (_Action == TrackAction.CreateTrackPoint)

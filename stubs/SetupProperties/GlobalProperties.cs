@@ -6,7 +6,7 @@ using Torrimex.Navsuite.RadarNetwork;
 
 namespace Torrimex.Navsuite.SetupProperties
 {
-  // A default chart icon: symbol id and colour index.
+  // A default chart icon: symbol id and colour index (from 1: a user object refuses colour 0).
   public class IconSetting
   {
     public IconSetting(string iconID, byte colorID)
@@ -42,7 +42,7 @@ namespace Torrimex.Navsuite.SetupProperties
     public int ChartingGuardZoneAngle { get; set; } = 30;
     public int ChartingGuardZonePredictionTime { get; set; } = 6;
     public int ChartingRadarOverscan { get; set; } = 100;
-    public IconSetting ChartingDefaultWaypointIcon { get; set; } = new IconSetting("Waypoint", 0);
+    public IconSetting ChartingDefaultWaypointIcon { get; set; } = new IconSetting("Waypoint", 1);
     public IconSetting ChartingDefaultEventMarkIcon { get; set; } = new IconSetting("EventMark", 1);
 
     // Navigation: predictor length in minutes, circle and look-ahead in percent of the view.
