@@ -200,7 +200,7 @@ namespace NavSdk
     public class NavUtils
         {
         //
-        // 2 digits each, from the lowest: minutes, hours, day, month, year
+        // 2 digits each, from the lowest: minutes, hours, day, month, year (years from 2020, so that dates fit an Int32)
         //
         public static DateTime FromNavDateTime(int t)
             {
@@ -209,7 +209,7 @@ namespace NavSdk
             int d = t % 100; t /= 100;
             int mo = t % 100; t /= 100;
             int y = t % 100;
-            y += 2000;
+            y += 2020;
 
             // normalize
             if (m < 0 || m > 59) m = 0;
@@ -224,7 +224,7 @@ namespace NavSdk
 
         public static int ToNavDateTime(DateTime dt)
             {
-            int i = dt.Year % 100;
+            int i = dt.Year - 2020;
             i *= 100;
             i += dt.Month;
             i *= 100;

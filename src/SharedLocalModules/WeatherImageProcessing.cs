@@ -198,7 +198,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
                                         for (int z = 0; z < quarter; z++)
                                         {
                                             y1 = z * gap;
-                                            Rectangle dataRec = GetTileRec(navHdr.Coord,z, x, quarter );
+                                            Rectangle dataRec = GetTileRec(navHdr.Coord,z, quarter - 1 - x, quarter ); // tiles count from the south, image rows from the north
                                             pixelColor = img.GetPixel(y1, countXTopBottom);
                                             direction = pixelColor.G * 15;
                                             if (direction > 360) continue;
