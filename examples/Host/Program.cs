@@ -87,6 +87,7 @@ namespace Host
       WeatherOverlaysFactory.CreateAll(Canvas);
       Ppi = new HostPpi();
       SharedModuleManager.RadarSpokeHandler.Attach(Ppi);
+      SharedModuleManager.RadarSpokeHandler.ProcessSpokes = true;   // the radar pane is shown
       return ok;
     }
 

@@ -93,13 +93,7 @@ namespace Torrimex.Navsuite.RadarNetwork.Radar
 
     private void Send(short command, Action<BinaryWriter> arguments)
     {
-      MemoryStream stream = new MemoryStream();
-      using (BinaryWriter writer = new BinaryWriter(stream))
-      {
-        writer.Write(command);
-        arguments(writer);
-      }
-      _Sender.Send(stream.ToArray());
+      _Sender.SendCommand(command, arguments);
     }
   }
 

@@ -42,13 +42,7 @@ namespace Torrimex.Navsuite.RadarNetwork.Target
 
     private void Send(short command, Action<BinaryWriter> arguments)
     {
-      MemoryStream stream = new MemoryStream();
-      using (BinaryWriter writer = new BinaryWriter(stream))
-      {
-        writer.Write(command);
-        arguments(writer);
-      }
-      _Sender.Send(stream.ToArray());
+      _Sender.SendCommand(command, arguments);
     }
   }
 

@@ -3,6 +3,7 @@
 // same port share one socket); a sending client sends datagrams to its address and port.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -99,6 +100,18 @@ namespace Torrimex.Navsuite.RadarNetwork
     public void Dispose()
     {
       Close();
+    }
+
+    // A command: its 2-byte id, then its arguments.
+    public void SendCommand(short command, Action<BinaryWriter> arguments)
+    {
+      MemoryStream stream = new MemoryStream();
+      using (BinaryWriter writer = new BinaryWriter(stream))
+      {
+        writer.Write(command);
+        arguments(writer);
+      }
+      Send(stream.ToArray());
     }
 
     public void Send(byte[] data)

@@ -107,7 +107,7 @@ namespace Torrimex.Navsuite.RadarServer
     public static RadarDiagnostics BytesToRadarDiagnostics(byte[] data) { return BytesTo<RadarDiagnostics>(data); }
 
     // Fields missing from a short packet are left zero.
-    private static T BytesTo<T>(byte[] data) where T : struct
+    internal static T BytesTo<T>(byte[] data) where T : struct
     {
       byte[] buffer = new byte[Marshal.SizeOf(typeof(T))];
       Buffer.BlockCopy(data, 0, buffer, 0, Math.Min(data.Length, buffer.Length));

@@ -2,6 +2,7 @@
 // marshalled from the bytes the sounder sends, in the field order declared here.
 using System;
 using System.Runtime.InteropServices;
+using Torrimex.Navsuite.RadarServer;
 
 namespace Torrimex.Navsuite.UDPChannelDataListener
 {
@@ -86,30 +87,14 @@ namespace Torrimex.Navsuite.UDPChannelDataListener
 
   public static class SounderStructConverter
   {
-    public static SounderMode BytesToSounderMode(byte[] data) { return BytesTo<SounderMode>(data); }
+    public static SounderMode BytesToSounderMode(byte[] data) { return StructConvertor.BytesTo<SounderMode>(data); }
 
-    public static SounderSetup BytesToSounderSetup(byte[] data) { return BytesTo<SounderSetup>(data); }
+    public static SounderSetup BytesToSounderSetup(byte[] data) { return StructConvertor.BytesTo<SounderSetup>(data); }
 
-    public static SounderProperties BytesToSounderProperties(byte[] data) { return BytesTo<SounderProperties>(data); }
+    public static SounderProperties BytesToSounderProperties(byte[] data) { return StructConvertor.BytesTo<SounderProperties>(data); }
 
-    public static Sensor BytesToSounderSensor(byte[] data) { return BytesTo<Sensor>(data); }
+    public static Sensor BytesToSounderSensor(byte[] data) { return StructConvertor.BytesTo<Sensor>(data); }
 
-    public static SensorSetup BytesToSounderSensorSetup(byte[] data) { return BytesTo<SensorSetup>(data); }
-
-    // Fields missing from a short packet are left zero.
-    private static T BytesTo<T>(byte[] data) where T : struct
-    {
-      byte[] buffer = new byte[Marshal.SizeOf(typeof(T))];
-      Buffer.BlockCopy(data, 0, buffer, 0, Math.Min(data.Length, buffer.Length));
-      GCHandle handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
-      try
-      {
-        return (T)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
-      }
-      finally
-      {
-        handle.Free();
-      }
-    }
+    public static SensorSetup BytesToSounderSensorSetup(byte[] data) { return StructConvertor.BytesTo<SensorSetup>(data); }
   }
 }
