@@ -38,12 +38,7 @@ namespace SharedLocalModules.Tests
 
     static void Send(uint pgn, byte[] data)
     {
-      int port = int.Parse(ConfigurationManager.AppSettings["SimNetPort"] ?? "50200");
-      byte[] datagram = new byte[4 + data.Length];
-      BitConverter.GetBytes(pgn).CopyTo(datagram, 0);
-      data.CopyTo(datagram, 4);
-      using (UdpClient udp = new UdpClient())
-        udp.Send(datagram, datagram.Length, "127.0.0.1", port);
+      Udp.SendToBus(pgn, data);
     }
 
     static void Put(byte[] d, int at, long value, int bytes)

@@ -15,6 +15,25 @@ namespace SharedLocalModules.Tests
     public bool Started { get; private set; }
   }
 
+  /// <summary>Datagrams to the modules' UDP inputs on this machine.</summary>
+  public static class Udp
+  {
+    public static void Send(int port, byte[] data)
+    {
+      using (var udp = new System.Net.Sockets.UdpClient())
+        udp.Send(data, data.Length, "127.0.0.1", port);
+    }
+
+    /// <summary>One NMEA 2000 message on the bus: 4-byte little-endian PGN, then its data.</summary>
+    public static void SendToBus(uint pgn, byte[] data)
+    {
+      byte[] datagram = new byte[4 + data.Length];
+      System.BitConverter.GetBytes(pgn).CopyTo(datagram, 0);
+      data.CopyTo(datagram, 4);
+      Send(int.Parse(System.Configuration.ConfigurationManager.AppSettings["SimNetPort"] ?? "50200"), datagram);
+    }
+  }
+
   [CollectionDefinition("Host")]
   public class HostCollection : ICollectionFixture<HostFixture> { }
 }

@@ -101,7 +101,7 @@ namespace SharedLocalModules.Tests
       Send(pgn, frame);
 
       Assert.True(Poll(() => good.Valid));
-      Assert.False(bad.Valid);
+      Assert.True(Poll(() => !bad.Valid));   // the decoder may set the fields in either order
     }
 
     // A satellite frame with a null/error mode or fewer bytes than its SV count needs is refused.
@@ -346,12 +346,7 @@ namespace SharedLocalModules.Tests
     static void Send(uint pgn, string frame)
     {
       byte[] data = frame.Split(' ').Select(b => Convert.ToByte(b, 16)).ToArray();
-      byte[] datagram = BitConverter.GetBytes(pgn).Concat(data).ToArray();
-      int port = int.Parse(ConfigurationManager.AppSettings["SimNetPort"] ?? "50200");
-      using (var udp = new UdpClient())
-      {
-        udp.Send(datagram, datagram.Length, "127.0.0.1", port);
-      }
+      Udp.SendToBus(pgn, data);
     }
 
     static bool Poll(Func<bool> condition, int timeoutMs = 2000)

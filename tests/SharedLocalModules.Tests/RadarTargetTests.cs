@@ -94,11 +94,7 @@ namespace SharedLocalModules.Tests
 
     static void Send(string client, params byte[][] datagram)
     {
-      using (UdpClient u = new UdpClient())
-      {
-        byte[] data = datagram.SelectMany(d => d).ToArray();
-        u.Send(data, data.Length, new IPEndPoint(IPAddress.Loopback, Port(client)));
-      }
+      Udp.Send(Port(client), datagram.SelectMany(d => d).ToArray());
     }
 
     // Sends records in one datagram; returns when the handler has published the outcome for target id.

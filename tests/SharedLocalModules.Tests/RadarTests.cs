@@ -665,10 +665,7 @@ namespace SharedLocalModules.Tests
 
     static void SendUdp(string client, byte[] data)
     {
-      using (var udp = new UdpClient())
-      {
-        udp.Send(data, data.Length, new IPEndPoint(IPAddress.Loopback, Port(client)));
-      }
+      Udp.Send(Port(client), data);
     }
 
     // A radar state message: 2-byte id, then the struct's bytes.
