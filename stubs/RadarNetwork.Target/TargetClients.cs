@@ -66,14 +66,14 @@ namespace Torrimex.Navsuite.RadarNetwork.Target
 
     private void OnReceived(object sender, byte[] e)
     {
-      if (e.Length < 2)
+      short id;
+      byte[] data = UDPClient.MessageData(e, out id);
+      if (data == null)
       {
         return;
       }
-      byte[] data = new byte[e.Length - 2];
-      Buffer.BlockCopy(e, 2, data, 0, data.Length);
       EventHandler<byte[]> handler = null;
-      switch (BitConverter.ToInt16(e, 0))
+      switch (id)
       {
         case 1: handler = TrackedTargetDisplayDataChangedEvent; break;
         case 2: handler = AlarmSetupDataChangedEvent; break;

@@ -102,6 +102,20 @@ namespace Torrimex.Navsuite.RadarNetwork
       Close();
     }
 
+    // A message's data after its 2-byte id (null when it is shorter).
+    public static byte[] MessageData(byte[] message, out short id)
+    {
+      id = 0;
+      if (message.Length < 2)
+      {
+        return null;
+      }
+      id = BitConverter.ToInt16(message, 0);
+      byte[] data = new byte[message.Length - 2];
+      Buffer.BlockCopy(message, 2, data, 0, data.Length);
+      return data;
+    }
+
     // A command: its 2-byte id, then its arguments.
     public void SendCommand(short command, Action<BinaryWriter> arguments)
     {
