@@ -9,11 +9,9 @@ namespace Host
     int _SpokesProcessed;
 
     public int SpokesProcessed { get { return _SpokesProcessed; } }
-    public ISpokeCollection LastSweep { get; private set; }
 
     public void Process(ISpokeCollection spokes)
     {
-      LastSweep = spokes;
       Interlocked.Add(ref _SpokesProcessed, spokes.NumSpokes);
     }
 
