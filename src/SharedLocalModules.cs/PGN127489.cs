@@ -110,7 +110,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Nmea2000
             {
                 this.timerLock = new object();
                 this.timeoutList = new System.Collections.Generic.Dictionary<SimVar, DateTime>();
-                this.timeoutTimer = new System.Timers.Timer(DefaultSimnetVariableTimeoutInMilliseconds);
+                this.timeoutTimer = new System.Timers.Timer(DefaultSimnetVariableTicInMilliseconds);
 
                 this.timeoutTimer.Elapsed += new System.Timers.ElapsedEventHandler(this.timeoutTimer_Elapsed);
                 this.timeoutTimer.Start();

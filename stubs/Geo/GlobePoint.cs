@@ -10,7 +10,7 @@ namespace Torrimex.Navsuite.Geo
     GlobePoint Position { get; set; }
   }
 
-  /// <summary>A point on the globe; Lat/Lon in radians, north and east positive.</summary>
+  /// <summary>A point on the globe; Lat/Lon in radians, north and east positive. Settable, so it round-trips through XML.</summary>
   [Serializable]
   public struct GlobePoint : IPosition, IEquatable<GlobePoint>
   {
@@ -30,8 +30,8 @@ namespace Torrimex.Navsuite.Geo
     /// <summary>Waitemata Harbour, Auckland: the default chart centre.</summary>
     public static readonly GlobePoint WaitemataHarbour = new GlobePoint(Angle.Deg(-36.8350), Angle.Deg(174.7800));
 
-    public double Lat { get { return _Lat; } }
-    public double Lon { get { return _Lon; } }
+    public double Lat { get { return _Lat; } set { _Lat = value; } }
+    public double Lon { get { return _Lon; } set { _Lon = value; } }
     public double LatDeg { get { return _Lat * 180.0 / Math.PI; } }
     public double LonDeg { get { return _Lon * 180.0 / Math.PI; } }
     public bool IsZero { get { return _Lat == 0 && _Lon == 0; } }

@@ -1,8 +1,7 @@
 // Stand-in for the host's Torrimex.Navsuite.RadarServer: tracked (ARPA) target data, the
-// structs marshalled from the radar's packets, radar events and the range rider settings.
+// structs marshalled from the radar's packets, radar events and the radar settings updater.
 using System;
 using System.Data;
-using System.Globalization;
 using System.Runtime.InteropServices;
 using Torrimex.Navsuite.CommandQueue;
 using Torrimex.Navsuite.Data.GlobalData;
@@ -138,10 +137,6 @@ namespace Torrimex.Navsuite.RadarServer
     }
   }
 
-  public class RadarGlobalSettingsLoader
-  {
-  }
-
   // Stores a radar setting in the RadarSettingsData data set: as its default value when asDefault,
   // else as its last set value.
   public class RadarGlobalSettingsUpdater
@@ -181,23 +176,5 @@ namespace Torrimex.Navsuite.RadarServer
         return null;
       }
     }
-  }
-
-  // Range rider values are radar settings "RangeRider<Name>@<range>".
-  public class RangeRiderLoader
-  {
-    public string GetLastSetValueForRange(string name, double range)
-    {
-      RadarSettingsData settings = (RadarSettingsData)DataCache.Instance.GetDataSet(typeof(RadarSettingsData));
-      lock (settings)
-      {
-        RadarSettingsData.SettingRow row = settings.Setting.FindBySettingName("RangeRider" + name + "@" + range.ToString(CultureInfo.InvariantCulture));
-        return row == null ? null : row.SettingLastSetValue;
-      }
-    }
-  }
-
-  public class RangeRiderUpdater
-  {
   }
 }

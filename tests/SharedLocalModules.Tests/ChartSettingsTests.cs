@@ -365,6 +365,38 @@ namespace SharedLocalModules.Tests
       }
     }
 
+    // Job 1: a chart centre comes back from 3DSettings.xml and from the settings saved per mode.
+    [Fact]
+    public void ChartCentreIsKeptThroughSaveAndLoad()
+    {
+      GlobePoint centre = new GlobePoint(Angle.Deg(-36.835), Angle.Deg(174.78));
+      Chart3DHandler handler = SharedModuleManager.Chart3DHandler;
+      IChartSettings underway = Charts.Settings(ChartHandler.Underway);
+      GlobePoint before = underway.Center;
+      var canvas = new MapCanvas("ChartsTestCentre");
+      try
+      {
+        handler.Settings.Center = centre;
+        handler.SaveLocalSettings();
+        Assert.True(handler.Initialize());
+        Assert.True(centre.Equals(handler.Settings.Center, 7), "3D centre " + handler.Settings.Center);
+
+        underway.Center = centre;
+        Charts.SaveSettings(ChartHandler.Underway);
+        Assert.True(Charts.LoadGlobalSettings(ChartHandler.Underway));
+        Charts.Attach(canvas, ChartHandler.Underway);
+        Assert.True(centre.Equals(canvas.Own.Center, 7), "canvas centre " + canvas.Own.Center);
+      }
+      finally
+      {
+        Charts.Detach(canvas);
+        Charts.Settings(ChartHandler.Underway).Center = before;
+        Charts.SaveSettings(ChartHandler.Underway);
+        File.Delete(Path.Combine(DataDirectoryHelper.CurrentSchemaCurrentPath(DataType.User), "3DSettings.xml"));
+        handler.SetFactoryDefaults();
+      }
+    }
+
     // Job 2: Tides.bin (written here: it is chart data) is loaded on the tides thread; Find returns
     // the station near a point; DeleteTidesFile removes the file.
     [Fact]

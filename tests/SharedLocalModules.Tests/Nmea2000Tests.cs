@@ -157,12 +157,16 @@ namespace SharedLocalModules.Tests
     public void VariableNotRefreshedFor5sBecomesInvalid()
     {
       SimVarNumMultyInstance current = Var("Battery.Current#10");
-      Send(127508, "0A 04 05 37 00 77 74 07");
-      Assert.True(Poll(() => current.Valid));
-      DateTime set = DateTime.Now;
-
-      Assert.True(Poll(() => !current.Valid, 12000));
-      Assert.InRange((DateTime.Now - set).TotalMilliseconds, 4900, 11000);
+      double lasted = 0;
+      for (int frame = 0; frame < 2; frame++)   // the second frame comes just after a time-out check
+      {
+        Send(127508, "0A 04 05 37 00 77 74 07");
+        Assert.True(Poll(() => current.Valid));
+        DateTime set = DateTime.Now;
+        Assert.True(Poll(() => !current.Valid, 12000));
+        lasted = (DateTime.Now - set).TotalMilliseconds;
+      }
+      Assert.InRange(lasted, 4900, 6500);
     }
 
     [Fact]

@@ -346,7 +346,6 @@ namespace SharedLocalModules.Tests
       gz.GZChangedEvent += (s, e) => changed.Add(e);
       gz.GZStateChangedEvent += (s, e) => states.Add(e);
       Func<int, double[]> zone = n => new[] { gz.GetGuardZone(n).Inner, gz.GetGuardZone(n).Outer, gz.GetGuardZone(n).Bearing, gz.GetGuardZone(n).Width };
-      EventMediatorFacade.Subscribe(gz);
       try
       {
         EventMediatorFacade.Publish(new LocalRangeEventArgs(144000));   // both zones on the screen: kept
@@ -376,7 +375,7 @@ namespace SharedLocalModules.Tests
       }
       finally
       {
-        EventMediatorFacade.Unsubscribe(gz);
+        gz.Dispose();
       }
     }
 

@@ -264,7 +264,7 @@ namespace SharedLocalModules.Tests
     }
 
     [Fact]
-    public void WatchdogReportsStartingWhenModeAndPingsStop()
+    public void WatchdogReportsStartingWhenModeAndPingsStopAndRunningWhenTheyReturn()
     {
       SounderMode before = Sounder.SounderMode;
       var modes = new List<SounderMode>();
@@ -279,6 +279,9 @@ namespace SharedLocalModules.Tests
         lock (modes)
           Assert.Contains(modes, m => m.SonarState == SonarStateEnum.Starting);
         Assert.True(DateTime.Now - Sounder.LastServerWatchDogReceivedTime > TimeSpan.FromSeconds(5));
+        lock (modes) modes.Clear();
+        SendState(Mode, new byte[] { (byte)SonarStateEnum.Running, before.DepthStatus, before.SourceType });   // the sounder is back
+        Assert.True(WaitFor(() => { lock (modes) return modes.Any(m => m.SonarState == SonarStateEnum.Running); }));
       }
       finally
       {

@@ -398,8 +398,9 @@ namespace SharedLocalModules.Tests
         "$GPVTG,90.0,T,88.0,M,10.0,N,18.5,K*00",
         "$GPGGA,120000,3648.000,S,17448.000,E,1,08,0.9,10.0,M,,M,,*00",
         "$GPRMC,120001,A,3649.000,S,17449.000,E,12.0,180.0,010124,2.5,E*00",
+        "$GPRMC,120002,A,3650.000,S,17450.000,E,12.0,180.0,010124,,*00",   // no variation: the last is kept
       });
-      GlobePoint rmc = P(-(36 + 49.0 / 60), 174 + 49.0 / 60);
+      GlobePoint rmc = P(-(36 + 50.0 / 60), 174 + 50.0 / 60);
       Voyage.NMEAFile = file;
       try
       {
@@ -421,8 +422,8 @@ namespace SharedLocalModules.Tests
       }
       Assert.True(_Events.Fixes.First().Equals(P(-36.8, 174.8), 7));   // GGA
       Vector[] ground = _Events.Grounds.ToArray();
-      Assert.Equal(new[] { 90.0, 180.0 }, ground.Select(v => Math.Round(v.Course.InDeg, 6)));
-      Assert.Equal(new[] { 10.0, 12.0 }, ground.Select(v => Math.Round(v.Speed.InKnots, 6)));   // VTG, RMC: knots
+      Assert.Equal(new[] { 90.0, 180.0, 180.0 }, ground.Select(v => Math.Round(v.Course.InDeg, 6)));
+      Assert.Equal(new[] { 10.0, 12.0, 12.0 }, ground.Select(v => Math.Round(v.Speed.InKnots, 6)));   // VTG, RMC: knots
       Assert.Equal(45, Voyage.Heading.InDeg, 6);                       // HDT
       Assert.Equal(12, Voyage.Water.Speed.InKnots, 6);
       Assert.Equal(HeadingSource.Sensor, Voyage.HeadingSource);

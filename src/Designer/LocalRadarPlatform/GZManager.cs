@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using Torrimex.Navsuite.Common;
+using Torrimex.Navsuite.EventMediator;
 using Torrimex.Navsuite.EventMediatorInterface;
 using Torrimex.Navsuite.EventMediatorPublishableEvents;
 using Torrimex.Navsuite.Geo;
@@ -33,6 +34,17 @@ namespace Torrimex.Navsuite.SharedLocalModules
             outer = 0.85*range;
             width = 45;
             _GZList.Add(new RadarGuardZone(1, inner, outer, bearing, width, true, 0));
+
+            EventMediatorFacade.Subscribe(this);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                EventMediatorFacade.Unsubscribe(this);
+            }
+            base.Dispose(disposing);
         }
 
         private RadarGuardZone GetDefault(int number)

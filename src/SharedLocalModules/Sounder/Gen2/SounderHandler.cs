@@ -571,6 +571,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Sounder
       {
          Torrimex.Navsuite.UDPChannelDataListener.SounderMode sounderMode = new Torrimex.Navsuite.UDPChannelDataListener.SounderMode();
          sounderMode.SonarState = SonarStateEnum.Starting;
+         _SounderMode = sounderMode;
          OnSounderModeChanged(this, sounderMode);
       }
 

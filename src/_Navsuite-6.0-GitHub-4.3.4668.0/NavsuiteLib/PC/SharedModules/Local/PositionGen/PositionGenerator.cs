@@ -99,9 +99,12 @@ namespace Torrimex.Navsuite.SharedLocalModules.PositionGen
 			double cog = double.Parse( g["COG"].Value );
 			Vector courseSpeed = new Vector( Angle.Deg( cog ), Speed.Knots( sog ) );
 			Vector headingSpeed = _Heading.InDeg == _Uninitialized ? courseSpeed : new Vector( _Heading, courseSpeed.Speed );
-			double magVar = double.Parse( g["MagVar"].Value );
-			if( g["MagEW"].Value == "W" ) magVar = -magVar;
-			_MagVar = magVar;
+			if( g["MagVar"].Success )
+			{
+				double magVar = double.Parse( g["MagVar"].Value );
+				if( g["MagEW"].Value == "W" ) magVar = -magVar;
+				_MagVar = magVar;
+			}
 			bool valid = g["Warning"].Value == "A";
 
 			if( valid )
