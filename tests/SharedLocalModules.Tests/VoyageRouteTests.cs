@@ -406,7 +406,7 @@ namespace SharedLocalModules.Tests
       {
         Voyage.PositionGenerator = true;
         Voyage.PlaybackInterval = 50;
-        for (int i = 0; i < 100 && !Voyage.Position.Equals(rmc, 7); i++)
+        for (int i = 0; i < 100 && !(Voyage.Position.Equals(rmc, 7) && _Events.Grounds.Length == 3); i++)
           Thread.Sleep(50);
         Assert.True(Voyage.Position.Equals(rmc, 7), "position " + Voyage.Position);
         Assert.Equal("2.5°E", Voyage.PosGenMagneticVariation);
