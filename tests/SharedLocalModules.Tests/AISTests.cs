@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Diagnostics;
 using System.Linq;
 using System.Drawing;
 using System.IO;
@@ -192,24 +191,12 @@ namespace SharedLocalModules.Tests
 
     static AISRemoteShipInfo WaitFor(string key, Func<AISRemoteShipInfo, bool> ready)
     {
-      Stopwatch w = Stopwatch.StartNew();
-      while (w.ElapsedMilliseconds < 5000)
-      {
-        AISRemoteShipInfo ship = Ais.GetDataList().Find(s => s.ID == key);
-        if (ship != null && ready(ship))
-          return ship;
-        Thread.Sleep(20);
-      }
-      return Ais.GetDataList().Find(s => s.ID == key);
+      AISRemoteShipInfo ship = null;
+      Wait.Until(() => (ship = Ais.GetDataList().Find(s => s.ID == key)) != null && ready(ship), 5000);
+      return ship;
     }
 
-    static bool Until(Func<bool> condition)
-    {
-      Stopwatch w = Stopwatch.StartNew();
-      while (!condition() && w.ElapsedMilliseconds < 5000)
-        Thread.Sleep(20);
-      return condition();
-    }
+    static bool Until(Func<bool> condition) => Wait.Until(condition, 5000);
 
     // Own ship back to the start's state: no fresh position or ground vector, not underway.
     static void OwnShipGone()

@@ -109,17 +109,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    static bool WaitFor(Func<bool> condition)
-    {
-      DateTime end = DateTime.Now.AddSeconds(10);
-      while (!condition())
-      {
-        if (DateTime.Now > end)
-          return false;
-        Thread.Sleep(20);
-      }
-      return true;
-    }
+    static bool WaitFor(Func<bool> condition) => Wait.Until(condition, 10000);
 
     static string ChartOptions(string file)
     {

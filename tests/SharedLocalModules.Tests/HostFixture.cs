@@ -34,6 +34,22 @@ namespace SharedLocalModules.Tests
     }
   }
 
+  public static class Wait
+  {
+    /// <summary>Polls the condition until it holds or the time-out passes; false on time-out.</summary>
+    public static bool Until(System.Func<bool> condition, int timeoutMs)
+    {
+      System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+      while (!condition())
+      {
+        if (watch.ElapsedMilliseconds > timeoutMs)
+          return false;
+        System.Threading.Thread.Sleep(20);
+      }
+      return true;
+    }
+  }
+
   [CollectionDefinition("Host")]
   public class HostCollection : ICollectionFixture<HostFixture> { }
 }

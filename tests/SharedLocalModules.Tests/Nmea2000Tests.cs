@@ -353,17 +353,7 @@ namespace SharedLocalModules.Tests
       Udp.SendToBus(pgn, data);
     }
 
-    static bool Poll(Func<bool> condition, int timeoutMs = 2000)
-    {
-      DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
-      while (!condition())
-      {
-        if (DateTime.Now > end)
-          return false;
-        Thread.Sleep(20);
-      }
-      return true;
-    }
+    static bool Poll(Func<bool> condition, int timeoutMs = 2000) => Wait.Until(condition, timeoutMs);
 
     static ClientChannel Channel(string key)
     {

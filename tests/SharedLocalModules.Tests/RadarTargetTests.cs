@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using Torrimex.Navsuite.Alarm.Common;
 using Torrimex.Navsuite.Common;
 using Torrimex.Navsuite.Data.GlobalData;
@@ -73,12 +72,7 @@ namespace SharedLocalModules.Tests
       return int.Parse(settings.Setting.FindBySettingName(client + "Port").SettingDefaultValue);
     }
 
-    static bool Poll(Func<bool> done)
-    {
-      for (int i = 0; i < 500 && !done(); i++)
-        Thread.Sleep(30);
-      return done();
-    }
+    static bool Poll(Func<bool> done) => Wait.Until(done, 15000);
 
     // One 64-byte tracked target record as the radar sends it.
     static byte[] Record(int id, int status, int relDist, int relBrg, int relSpeed, int relCourse, byte valid = 1,

@@ -747,19 +747,7 @@ namespace SharedLocalModules.Tests
       return stream.ToArray();
     }
 
-    static bool WaitFor(Func<bool> condition, int timeoutMs = 3000)
-    {
-      DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-      while (!condition())
-      {
-        if (DateTime.UtcNow > end)
-        {
-          return false;
-        }
-        Thread.Sleep(10);
-      }
-      return true;
-    }
+    static bool WaitFor(Func<bool> condition, int timeoutMs = 3000) => Wait.Until(condition, timeoutMs);
 
     static Dictionary<string, string> LocalLastSet()
     {

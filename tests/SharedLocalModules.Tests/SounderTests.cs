@@ -422,17 +422,7 @@ namespace SharedLocalModules.Tests
       lock (list) return list.Count;
     }
 
-    static bool WaitFor(Func<bool> condition, int timeoutMs = 3000)
-    {
-      DateTime end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
-      while (!condition())
-      {
-        if (DateTime.UtcNow > end)
-          return false;
-        Thread.Sleep(10);
-      }
-      return true;
-    }
+    static bool WaitFor(Func<bool> condition, int timeoutMs = 3000) => Wait.Until(condition, timeoutMs);
 
     // Moves every sounder port (normal and simulator) by shift, as the host's settings would.
     sealed class PortShift : BaseCacheAccessor

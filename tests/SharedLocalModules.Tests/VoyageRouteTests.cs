@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Torrimex.Navsuite.EventMediator;
 using Torrimex.Navsuite.EventMediatorInterface;
 using Torrimex.Navsuite.EventMediatorPublishableEvents;
@@ -406,8 +405,7 @@ namespace SharedLocalModules.Tests
       {
         Voyage.PositionGenerator = true;
         Voyage.PlaybackInterval = 50;
-        for (int i = 0; i < 100 && !(Voyage.Position.Equals(rmc, 7) && _Events.Grounds.Length == 3); i++)
-          Thread.Sleep(50);
+        Wait.Until(() => Voyage.Position.Equals(rmc, 7) && _Events.Grounds.Length == 3, 5000);
         Assert.True(Voyage.Position.Equals(rmc, 7), "position " + Voyage.Position);
         Assert.Equal("2.5°E", Voyage.PosGenMagneticVariation);
         VoyageStatus sent = (VoyageStatus)ModelServerFacade.ExecuteCommand(new GetVoyageStatusCmd());

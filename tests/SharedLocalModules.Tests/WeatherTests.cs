@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using Host;
 using NavSdk;
 using Torrimex.Navsuite.DataCommon;
@@ -65,17 +63,7 @@ namespace SharedLocalModules.Tests
         File.Delete(f);
     }
 
-    static bool Until(Func<bool> done, int ms = 5000)
-    {
-      Stopwatch sw = Stopwatch.StartNew();
-      while (!done())
-      {
-        if (sw.ElapsedMilliseconds > ms)
-          return false;
-        Thread.Sleep(50);
-      }
-      return true;
-    }
+    static bool Until(Func<bool> done, int ms = 5000) => Wait.Until(done, ms);
 
     // ---- products, as the receiver leaves them in its folder ----
 
