@@ -1,15 +1,14 @@
 // Stand-in for the host's Torrimex.Navsuite.SimNetInterface: the NMEA 2000 (SimNet) bus.
-// SimNetMulticastEvents receives the bus as UDP datagrams on appSetting "SimNetPort" (address
-// "SimNetAddress", default 127.0.0.1:50200), one message per datagram: 4-byte little-endian PGN
-// then its data, raised as a fast packet when the data is over 8 bytes. SimNetVariables holds the
+// SimNetMulticastEvents receives the bus through the RadarNetwork stand-in's UDPClient on appSetting
+// "SimNetPort" (address "SimNetAddress", default 127.0.0.1:50200), one message per datagram:
+// 4-byte little-endian PGN then its data, raised as a fast packet when the data is over 8 bytes. SimNetVariables holds the
 // bus variables (value = raw / Scale); SimNetDllImport keeps the transmitted variables in memory.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Threading;
+using Torrimex.Navsuite.RadarNetwork;
 
 namespace Torrimex.Navsuite.SimNetInterface
 {
@@ -26,7 +25,7 @@ namespace Torrimex.Navsuite.SimNetInterface
     private static readonly object _Sync = new object();
     private static NmeaMessageHandler _SingleFrame;
     private static NmeaMessageHandler _FastPacket;
-    private static UdpClient _Socket;
+    private static UDPClient _Receiver;
 
     public static event NmeaMessageHandler SingleFrameReceived
     {
@@ -44,61 +43,33 @@ namespace Torrimex.Navsuite.SimNetInterface
     private static void Update()
     {
       bool wanted = _SingleFrame != null || _FastPacket != null;
-      if (wanted && _Socket == null)
+      if (wanted && _Receiver == null)
       {
         IPAddress address = IPAddress.Parse(ConfigurationManager.AppSettings["SimNetAddress"] ?? "127.0.0.1");
         int port = int.Parse(ConfigurationManager.AppSettings["SimNetPort"] ?? "50200");
-        UdpClient socket = new UdpClient(address.AddressFamily);
-        socket.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-        socket.Client.Bind(new IPEndPoint(address, port));
-        _Socket = socket;
-        new Thread(() => Run(socket)) { IsBackground = true, Name = "SimNet" }.Start();
+        _Receiver = new UDPClient("SimNet", address, port, 0);
+        _Receiver.ReceivedDataEvent += OnDatagram;
+        _Receiver.Listen();
       }
-      else if (!wanted && _Socket != null)
+      else if (!wanted && _Receiver != null)
       {
-        UdpClient socket = _Socket;
-        _Socket = null;
-        socket.Close();
+        _Receiver.ReceivedDataEvent -= OnDatagram;
+        _Receiver.Close();
+        _Receiver = null;
       }
     }
 
-    private static void Run(UdpClient socket)
+    // A failing decoder does not stop the bus: the client reports it and goes on receiving.
+    private static void OnDatagram(object sender, byte[] datagram)
     {
-      IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
-      while (true)
+      if (datagram.Length < 4)
       {
-        byte[] datagram;
-        try
-        {
-          datagram = socket.Receive(ref from);
-        }
-        catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
-        {
-          lock (_Sync)
-          {
-            if (_Socket != socket)
-            {
-              return;
-            }
-          }
-          continue;
-        }
-        if (datagram.Length < 4)
-        {
-          continue;
-        }
-        NmeaMessage message = new NmeaMessage { PGN = BitConverter.ToUInt32(datagram, 0), data = new byte[datagram.Length - 4] };
-        Buffer.BlockCopy(datagram, 4, message.data, 0, message.data.Length);
-        NmeaMessageHandler handler = message.data.Length > 8 ? _FastPacket : _SingleFrame;
-        try
-        {
-          handler?.Invoke(message);
-        }
-        catch (Exception)
-        {
-          // A failing decoder must not stop the bus.
-        }
+        return;
       }
+      NmeaMessage message = new NmeaMessage { PGN = BitConverter.ToUInt32(datagram, 0), data = new byte[datagram.Length - 4] };
+      Buffer.BlockCopy(datagram, 4, message.data, 0, message.data.Length);
+      NmeaMessageHandler handler = message.data.Length > 8 ? _FastPacket : _SingleFrame;
+      handler?.Invoke(message);
     }
   }
 
