@@ -19,13 +19,16 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
 
     public List<AISRemoteShipInfo> GetList()
     {
-        DoActionPerItems<AISRemoteShipInfo>.Execute(_List, item => item.CurrentState.IsGone, item => _List.Remove(item.ID));
-
         List<AISRemoteShipInfo> list = new List<AISRemoteShipInfo>();
 
-        foreach (KeyValuePair<string, AISRemoteShipInfo> pair in _List)
+        lock (_List)
         {
-            list.Add(pair.Value);
+            DoActionPerItems<AISRemoteShipInfo>.Execute(_List, item => item.CurrentState.IsGone, item => _List.Remove(item.ID));
+
+            foreach (KeyValuePair<string, AISRemoteShipInfo> pair in _List)
+            {
+                list.Add(pair.Value);
+            }
         }
 
         return list;
