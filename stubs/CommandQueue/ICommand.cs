@@ -1,5 +1,7 @@
 // Stand-in for the host's Torrimex.Navsuite.CommandQueue: the command a client hands to a server
 // facade (model server, data cache, radar server) to be executed there.
+using System.Linq;
+
 namespace Torrimex.Navsuite.CommandQueue
 {
   public interface ICommand
@@ -25,14 +27,10 @@ namespace Torrimex.Navsuite.CommandQueue
   {
     private readonly System.Collections.Generic.List<object[]> _Steps = new System.Collections.Generic.List<object[]>();
 
-    protected MultiCommand(object[] first)
+    // The first step: the action, then its arguments (a null array standing for one null argument).
+    protected MultiCommand(object action, object[] args)
     {
-      _Steps.Add(first);
-    }
-
-    public void Next(params object[] args)
-    {
-      AddStep(args);
+      _Steps.Add(new[] { action }.Concat(args ?? new object[] { null }).ToArray());
     }
 
     internal void AddStep(object[] args)

@@ -63,10 +63,16 @@ namespace Torrimex.Navsuite.Core.Commands
 
     private static void SetLeg(GlobePoint origin, SRoute r, int index)
     {
-      LegW1 = origin;
       LegW2 = r.Points[index].Position;
       ActiveRoutePoint = r.Points[index].RoutePointID;
-      Raise(VoyageState.NewLegAchieved, LegW1, LegW2, r.ID, ActiveRoutePoint);
+      RestartLeg(origin);
+    }
+
+    // The active leg, now from the given point (reset XTE).
+    public static void RestartLeg(GlobePoint from)
+    {
+      LegW1 = from;
+      Raise(VoyageState.NewLegAchieved, LegW1, LegW2, ActiveRoute, ActiveRoutePoint);
     }
 
     // Leg to the point at index, from the point before it (or from the vessel).
@@ -342,9 +348,7 @@ namespace Torrimex.Navsuite.Core.Commands
           VoyageEngine.FollowPoint(r, i - 1, _Position);
           break;
         case FollowAction.ResetXTE:
-          VoyageEngine.LegW1 = _Position;
-          CommandExecutor.Raise(new VoyageStateEventArgs(VoyageState.NewLegAchieved,
-            new object[] { _Position, VoyageEngine.LegW2, r.ID, VoyageEngine.ActiveRoutePoint }));
+          VoyageEngine.RestartLeg(_Position);
           break;
         default:
           int j = r.IndexOf(_RoutePointID);
@@ -382,17 +386,11 @@ namespace Torrimex.Navsuite.Core.Commands
 
     internal override object Execute()
     {
-      SRoute r = VoyageEngine.Active;
-      Guid rp = VoyageEngine.ActiveRoutePoint;
-      var points = (SRoutePoint[])r.Points.Clone();
-      int i = r.IndexOf(rp);
-      points[i] = new SRoutePoint(rp, points[i].WaypointID, _Position, points[i].TimeCreated);
-      RouteStore.SetPoints(r, points);
+      RouteStore.ChangePoint(VoyageEngine.Active, VoyageEngine.ActiveRoutePoint,
+        p => new SRoutePoint(p.RoutePointID, p.WaypointID, _Position, p.TimeCreated));
       if (_ResetXTE)
       {
-        VoyageEngine.LegW1 = VoyageEngine.Position;
-        CommandExecutor.Raise(new VoyageStateEventArgs(VoyageState.NewLegAchieved,
-          new object[] { VoyageEngine.LegW1, VoyageEngine.LegW2, r.ID, rp }));
+        VoyageEngine.RestartLeg(VoyageEngine.Position);
       }
       return null;
     }

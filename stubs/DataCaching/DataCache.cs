@@ -27,13 +27,19 @@ namespace Torrimex.Navsuite.DataCaching
 
     public DataSet GetDataSet(Type dataSetType)
     {
+      return GetDataSet(dataSetType.FullName, () => dataSetType);
+    }
+
+    // The data set of that name; its type is looked up only when it is first created.
+    DataSet GetDataSet(string fullName, Func<Type> dataSetType)
+    {
       lock (_DataSets)
       {
         DataSet ds;
-        if (!_DataSets.TryGetValue(dataSetType.FullName, out ds))
+        if (!_DataSets.TryGetValue(fullName, out ds))
         {
-          ds = (DataSet)Activator.CreateInstance(dataSetType);
-          _DataSets.Add(dataSetType.FullName, ds);
+          ds = (DataSet)Activator.CreateInstance(dataSetType());
+          _DataSets.Add(fullName, ds);
         }
         return ds;
       }
@@ -41,7 +47,7 @@ namespace Torrimex.Navsuite.DataCaching
 
     public object AccessDataCache(BaseCacheAccessor accessor)
     {
-      DataSet ds = GetDataSet(FindType(accessor.RequiredDataSetName));
+      DataSet ds = GetDataSet(accessor.RequiredDataSetName, () => FindType(accessor.RequiredDataSetName));
       object result;
       bool changed;
       lock (ds)
@@ -55,7 +61,7 @@ namespace Torrimex.Navsuite.DataCaching
       }
       if (changed)
       {
-        OnRefreshed(ds.GetType().FullName);
+        OnRefreshed(accessor.RequiredDataSetName);
       }
       return result;
     }

@@ -178,29 +178,37 @@ namespace Torrimex.Navsuite.RoutesTracks
       VoyageEngine.RouteChanged(r);
     }
 
-    public static void Unlink(Guid waypointID)
+    // Changes one point of a route.
+    public static void ChangePoint(SRoute r, Guid routePointID, Func<SRoutePoint, SRoutePoint> change)
+    {
+      if (r.IndexOf(routePointID) < 0)
+      {
+        throw new KeyNotFoundException("No route point " + routePointID);
+      }
+      SetPoints(r, r.Points.Select(p => p.RoutePointID == routePointID ? change(p) : p));
+    }
+
+    // Changes the points that use a waypoint, in every route.
+    private static void ChangeWaypointPoints(Guid waypointID, Func<SRoutePoint, SRoutePoint> change)
     {
       foreach (SRoute r in _Routes.Values.ToArray())
       {
         if (r.Points.Any(p => p.WaypointID == waypointID))
         {
-          SetPoints(r, r.Points.Select(p => p.WaypointID == waypointID
-            ? new SRoutePoint(p.RoutePointID, Guid.Empty, p.Position, p.TimeCreated) : p));
+          SetPoints(r, r.Points.Select(p => p.WaypointID == waypointID ? change(p) : p));
         }
       }
+    }
+
+    public static void Unlink(Guid waypointID)
+    {
+      ChangeWaypointPoints(waypointID, p => new SRoutePoint(p.RoutePointID, Guid.Empty, p.Position, p.TimeCreated));
     }
 
     // Route points that use a waypoint follow it when it moves.
     public static void WaypointMoved(Guid waypointID, GlobePoint pos)
     {
-      foreach (SRoute r in _Routes.Values.ToArray())
-      {
-        if (r.Points.Any(p => p.WaypointID == waypointID))
-        {
-          SetPoints(r, r.Points.Select(p => p.WaypointID == waypointID
-            ? new SRoutePoint(p.RoutePointID, p.WaypointID, pos, p.TimeCreated) : p));
-        }
-      }
+      ChangeWaypointPoints(waypointID, p => new SRoutePoint(p.RoutePointID, p.WaypointID, pos, p.TimeCreated));
     }
 
     public static void SetEditing(Guid id, bool editing)
@@ -217,16 +225,9 @@ namespace Torrimex.Navsuite.RoutesTracks
     private readonly Guid _ID;
 
     public RouteCmd(RouteAction action, Guid id, params object[] args)
-      : base(Step(action, args))
+      : base(action, args)
     {
       _ID = id;
-    }
-
-    private static object[] Step(RouteAction action, object[] args)
-    {
-      var step = new List<object> { action };
-      step.AddRange(args ?? new object[] { null });
-      return step.ToArray();
     }
 
     object IServerCommand.Execute()
@@ -308,12 +309,7 @@ namespace Torrimex.Navsuite.RoutesTracks
 
     private void ChangePoint(Guid routePointID, Func<SRoutePoint, SRoutePoint> change)
     {
-      SRoute r = RouteStore.Get(_ID);
-      if (r.IndexOf(routePointID) < 0)
-      {
-        throw new KeyNotFoundException("No route point " + routePointID);
-      }
-      RouteStore.SetPoints(r, r.Points.Select(p => p.RoutePointID == routePointID ? change(p) : p));
+      RouteStore.ChangePoint(RouteStore.Get(_ID), routePointID, change);
     }
 
     // A temporary one-point route to a position or to a user object's position, followed at once.

@@ -153,7 +153,7 @@ namespace Torrimex.Navsuite.UserObjects
     private readonly Guid _ID;
 
     public UserObjectCmd(UserObjectAction action, Guid id, params object[] args)
-      : base(new object[] { action }.Concat(args ?? new object[] { null }).ToArray())
+      : base(action, args)
     {
       _ID = id;
     }
