@@ -16,6 +16,7 @@ namespace Torrimex.Navsuite.EventMediator
     {
       public object Target;
       public MethodInfo Method;
+      public ParameterInfo[] Parameters;
       public Type EventType;
     }
 
@@ -48,7 +49,7 @@ namespace Torrimex.Navsuite.EventMediator
           }
           foreach (EventHandlerAttribute a in m.GetCustomAttributes(typeof(EventHandlerAttribute), true))
           {
-            found.Add(new Subscription { Target = subscriber, Method = m, EventType = a.EventType });
+            found.Add(new Subscription { Target = subscriber, Method = m, Parameters = m.GetParameters(), EventType = a.EventType });
           }
         }
       }
@@ -91,7 +92,7 @@ namespace Torrimex.Navsuite.EventMediator
         }
         try
         {
-          s.Method.Invoke(s.Method.IsStatic ? null : s.Target, Unpack(s.Method.GetParameters(), e.Payload));
+          s.Method.Invoke(s.Method.IsStatic ? null : s.Target, Unpack(s.Parameters, e.Payload));
         }
         catch (Exception ex)
         {

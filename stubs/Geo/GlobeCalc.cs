@@ -64,7 +64,7 @@ namespace Torrimex.Navsuite.Geo
     public static IGlobeCalc Instance() { return Instance(Curve.Orthodrome); }
     public static IGlobeCalc Instance(Curve curve) { return new GlobeCalc(curve); }
 
-    private static double NormLon(double lon)
+    internal static double NormLon(double lon)
     {
       return Angle.Norm(lon + Math.PI) - Math.PI;
     }

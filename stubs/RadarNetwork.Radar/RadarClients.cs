@@ -100,7 +100,6 @@ namespace Torrimex.Navsuite.RadarNetwork.Radar
   public class RadarState
   {
     private UDPClient _Receiver;
-    private bool _Listening;
 
     public event EventHandler<byte[]> ModeChangedEvent;
     public event EventHandler<byte[]> SetupChangedEvent;
@@ -115,26 +114,19 @@ namespace Torrimex.Navsuite.RadarNetwork.Radar
 
     public void Initialize()
     {
-      bool listening = _Listening;
       Close();
       _Receiver = Endpoints.Create("RadarState", 0);
       _Receiver.ReceivedDataEvent += OnReceived;
-      if (listening)
-      {
-        Listen();
-      }
     }
 
     public void Listen()
     {
       _Receiver.Listen();
-      _Listening = true;
     }
 
     public void Stop()
     {
       _Receiver.Stop();
-      _Listening = false;
     }
 
     public void Close()
@@ -144,7 +136,6 @@ namespace Torrimex.Navsuite.RadarNetwork.Radar
         _Receiver.ReceivedDataEvent -= OnReceived;
         _Receiver.Close();
       }
-      _Listening = false;
     }
 
     private void OnReceived(object sender, byte[] e)

@@ -36,12 +36,16 @@ namespace Torrimex.Navsuite.RadarServer
     // A packet that is not whole records is dropped.
     private static void OnReceived(object sender, byte[] e)
     {
+      if (e.Length % 64 != 0)
+      {
+        return;
+      }
+      GlobePoint own = ((VoyageStatus)ModelServerFacade.ExecuteCommand(new GetVoyageStatusCmd())).Position;
       byte[] data = new byte[64];
-      for (int i = 0; e.Length % 64 == 0 && i < e.Length; i += 64)
+      for (int i = 0; i < e.Length; i += 64)
       {
         Buffer.BlockCopy(e, i, data, 0, 64);
         TrackedTarget t = StructConvertor.BytesToTrackedTarget(data);
-        GlobePoint own = ((VoyageStatus)ModelServerFacade.ExecuteCommand(new GetVoyageStatusCmd())).Position;
         GlobePoint pos = GlobeCalc.Instance(Curve.Loxodrome).Travel(own, Angle.Deg(t.TrueBearing / 10.0), Distance.Meters(t.TrueDistance));
         DataCache.Instance.AccessDataCache(new Writer(t, pos));
       }

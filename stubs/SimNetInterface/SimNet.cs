@@ -248,8 +248,8 @@ namespace Torrimex.Navsuite.SimNetInterface
     }
   }
 
-  // The bus library's variable store: transmitted (Tx) values and status bits, foreground
-  // values and status bits, and the enabled sources, by variable number.
+  // The bus library's variable store: transmitted (Tx) values and status bits and foreground
+  // values, by variable number. Nothing sets a foreground status bit, and every source is taken.
   public static class SimNetDllImport
   {
     private static readonly object _Sync = new object();
@@ -257,8 +257,6 @@ namespace Torrimex.Navsuite.SimNetInterface
     private static readonly Dictionary<ushort, byte> _TxStatus = new Dictionary<ushort, byte>();
     private static readonly Dictionary<ushort, int> _ForegValues = new Dictionary<ushort, int>();
     private static readonly Dictionary<ushort, byte[]> _ForegBytes = new Dictionary<ushort, byte[]>();
-    private static readonly Dictionary<ushort, byte> _ForegStatus = new Dictionary<ushort, byte>();
-    private static readonly Dictionary<ushort, byte> _Sources = new Dictionary<ushort, byte>();
 
     // Setting a value to transmit makes it valid.
     public static void SetTxBitVar(ushort var, int value)
@@ -313,10 +311,7 @@ namespace Torrimex.Navsuite.SimNetInterface
 
     public static byte ubGetForegStatusVar(ushort var)
     {
-      lock (_Sync)
-      {
-        return Get(_ForegStatus, var);
-      }
+      return 0;
     }
 
     // What the bus would transmit, read back (the library puts it on the bus).
@@ -348,10 +343,6 @@ namespace Torrimex.Navsuite.SimNetInterface
 
     public static void EnableSource(ushort source, byte status)
     {
-      lock (_Sync)
-      {
-        _Sources[source] = status;
-      }
     }
 
     // Navigation ended: no transmitted value stays valid.

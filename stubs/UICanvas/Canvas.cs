@@ -29,6 +29,7 @@ namespace Torrimex.Navsuite.UICanvas
       Azimuth = Angle.Zero;
       CursorLocation = new Point(-1, -1);
       PenSet = CreatePenSet(48);
+      BrushSet = Array.ConvertAll(PenSet, p => (Brush)new SolidBrush(p.Color));
       _Image = new Bitmap(width, height, PixelFormat.Format32bppArgb);
       _Graphics = Graphics.FromImage(_Image);
     }
@@ -40,8 +41,11 @@ namespace Torrimex.Navsuite.UICanvas
     public Font Font { get; set; }
     public Color BackColor { get; set; }
 
-    /// <summary>Shared pens by index; their brushes have the same colours.</summary>
+    /// <summary>Shared pens by index.</summary>
     public Pen[] PenSet { get; private set; }
+
+    /// <summary>Shared brushes by index, in the colours of the pens.</summary>
+    public Brush[] BrushSet { get; private set; }
 
     /// <summary>Position shown at the middle of the canvas.</summary>
     public GlobePoint Center { get; set; }

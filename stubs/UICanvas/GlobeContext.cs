@@ -10,8 +10,6 @@ namespace Torrimex.Navsuite.UICanvas
 {
   internal class GlobeContext : IGlobeContext
   {
-    private const double EarthRadius = 6371008.8;
-
     private class Settings : IGraphicsSettings
     {
       public Pen Pen;
@@ -31,7 +29,7 @@ namespace Torrimex.Navsuite.UICanvas
       _Lat0 = canvas.Center.Lat;
       _Lon0 = canvas.Center.Lon;
       _Y0 = MercatorY(_Lat0);
-      _Scale = EarthRadius * Math.Cos(_Lat0) * canvas.Resolution;
+      _Scale = GlobeCalc.EarthRadius * Math.Cos(_Lat0) * canvas.Resolution;
       _Sin = Math.Sin(canvas.Azimuth.InRad);
       _Cos = Math.Cos(canvas.Azimuth.InRad);
       _Cx = canvas.Width / 2.0;
@@ -52,9 +50,7 @@ namespace Torrimex.Navsuite.UICanvas
 
     private PointF ToDevF(GlobePoint pos)
     {
-      double dLon = pos.Lon - _Lon0;
-      if (dLon > Math.PI) dLon -= 2 * Math.PI;
-      if (dLon < -Math.PI) dLon += 2 * Math.PI;
+      double dLon = GlobeCalc.NormLon(pos.Lon - _Lon0);
       double dx = dLon * _Scale, dy = (MercatorY(pos.Lat) - _Y0) * _Scale;
       return new PointF((float)(_Cx + dx * _Cos - dy * _Sin), (float)(_Cy - (dx * _Sin + dy * _Cos)));
     }
@@ -75,10 +71,7 @@ namespace Torrimex.Navsuite.UICanvas
       double u = p.X - _Cx, v = _Cy - p.Y;
       double dx = (u * _Cos + v * _Sin) / _Scale, dy = (-u * _Sin + v * _Cos) / _Scale;
       double lat = 2 * Math.Atan(Math.Exp(_Y0 + dy)) - Math.PI / 2;
-      double lon = _Lon0 + dx;
-      if (lon > Math.PI) lon -= 2 * Math.PI;
-      if (lon < -Math.PI) lon += 2 * Math.PI;
-      return new GlobePoint(lat, lon);
+      return new GlobePoint(lat, GlobeCalc.NormLon(_Lon0 + dx));
     }
 
     public bool InCircle(GlobePoint center, int radius, Point p)
@@ -112,7 +105,8 @@ namespace Torrimex.Navsuite.UICanvas
 
     public Brush GetSharedBrush(int index)
     {
-      return new SolidBrush(GetSharedPen(index).Color);
+      Brush[] set = _Canvas.BrushSet;
+      return set[Math.Abs(index) % set.Length];
     }
 
     public void DrawLine(GlobePoint from, GlobePoint to, int variant = 0)
