@@ -8,9 +8,5 @@ namespace Torrimex.Navsuite.SharedLocalModules.Radar
     [Serializable]
     public class RangeRiderUpdater : RadarGlobalSettingsUpdater
     {
-        public bool UpdateForRange(string name, double range, string value)
-        {
-            return Update(RangeRiderLoader.GetSettingName(name, range), value, false);
-        }
     }
 }
