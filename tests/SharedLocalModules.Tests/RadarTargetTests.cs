@@ -66,11 +66,7 @@ namespace SharedLocalModules.Tests
       [EventHandler(typeof(ExtraPositionEventArgs))] void OnExtra(GlobePoint p) { Add("Extra", p); }
     }
 
-    static int Port(string client)
-    {
-      RadarSettingsData settings = (RadarSettingsData)DataCache.Instance.GetDataSet(typeof(RadarSettingsData));
-      return int.Parse(settings.Setting.FindBySettingName(client + "Port").SettingDefaultValue);
-    }
+    static int Port(string client) => Udp.Port<RadarSettingsData>(client);
 
     static bool Poll(Func<bool> done) => Wait.Until(done, 15000);
 
@@ -385,11 +381,7 @@ namespace SharedLocalModules.Tests
       // the radar reports transmitting, then range 4630 m (1852 m shown) with guard zone 1 off and empty
       Send("RadarState", BitConverter.GetBytes((short)1), BitConverter.GetBytes((int)RadarStatusEnum.Transmit), new byte[12]);
       RadarSetup setup = new RadarSetup { Range = 4630 };
-      byte[] body = new byte[System.Runtime.InteropServices.Marshal.SizeOf(setup)];
-      System.Runtime.InteropServices.GCHandle h = System.Runtime.InteropServices.GCHandle.Alloc(body, System.Runtime.InteropServices.GCHandleType.Pinned);
-      System.Runtime.InteropServices.Marshal.StructureToPtr(setup, h.AddrOfPinnedObject(), false);
-      h.Free();
-      Send("RadarState", BitConverter.GetBytes((short)2), body);
+      Send("RadarState", BitConverter.GetBytes((short)2), Udp.StructBytes(setup));
       RadarHandler radar = SharedModuleManager.RadarHandler;
       Assert.True(Poll(() => radar.Range == 1852 && radar.GZ1On == 0 && radar.GZ1RangeEnd == 0));
       using (UdpClient control = new UdpClient(new IPEndPoint(IPAddress.Loopback, Port("RadarControl"))))

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Torrimex.Navsuite.Common;
 using Torrimex.Navsuite.Data.GlobalData;
@@ -337,7 +334,7 @@ namespace SharedLocalModules.Tests
       SendState(4, new RadarConfiguration { ZeroBearingOffset = 50, ParkPosition = 1 });
       Assert.True(WaitFor(() => Radar.Range == 1852 && Radar.ParkPosition == 1 && Radar.GZ1On == 0));
 
-      using (var radio = new Radio())
+      using (var radio = new CommandPort(Port("RadarControl")))
       using (var events = new Recorder())
       {
         switch (call)
@@ -410,7 +407,7 @@ namespace SharedLocalModules.Tests
             break;
           case "GuardZone":
             Radar.SetGuardZone(1, 1, 100, 900, 450, 300);
-            Assert.Equal(Bytes(w => { w.Write((byte)1); w.Write((byte)1); w.Write(100); w.Write(900); w.Write((short)450); w.Write((short)300); }), radio.Expect(30));
+            Assert.Equal(Udp.Bytes(w => { w.Write((byte)1); w.Write((byte)1); w.Write(100); w.Write(900); w.Write((short)450); w.Write((short)300); }), radio.Expect(30));
             break;
           case "GuardZoneOn":
             // zone 1 ends at 1500 m, inside the 1852 m range: switched on as it is
@@ -421,7 +418,7 @@ namespace SharedLocalModules.Tests
           case "GuardZoneOnOutOfRange":
             // zone 2 is empty: its default (60 % to 70 % of the range, 60 degrees wide) is set and switched on
             Radar.GZ2On = 1;
-            Assert.Equal(Bytes(w => { w.Write((byte)1); w.Write((byte)0); w.Write(1111); w.Write(1296); w.Write((short)0); w.Write((short)600); }), radio.Expect(30));
+            Assert.Equal(Udp.Bytes(w => { w.Write((byte)1); w.Write((byte)0); w.Write(1111); w.Write(1296); w.Write((short)0); w.Write((short)600); }), radio.Expect(30));
             Assert.Equal(new byte[] { 1, 1 }, radio.Expect(31));
             break;
           case "GZSensitivity":
@@ -430,7 +427,7 @@ namespace SharedLocalModules.Tests
             break;
           case "GZAlarm":
             Radar.GuardZone2AlarmSetup = 1;
-            Assert.Equal(Bytes(w => { w.Write((byte)1); w.Write(1); }), radio.Expect(32));
+            Assert.Equal(Udp.Bytes(w => { w.Write((byte)1); w.Write(1); }), radio.Expect(32));
             break;
           case "ZeroBearingWraps":
             Radar.ZeroBearingChanged(false, 6);
@@ -657,11 +654,7 @@ namespace SharedLocalModules.Tests
 
     #region input and helpers
 
-    static int Port(string client)
-    {
-      var settings = (RadarSettingsData)DataCache.Instance.GetDataSet(typeof(RadarSettingsData));
-      return int.Parse(settings.Setting.FindBySettingName(client + "Port").SettingDefaultValue);
-    }
+    static int Port(string client) => Udp.Port<RadarSettingsData>(client);
 
     static void SendUdp(string client, byte[] data)
     {
@@ -671,15 +664,7 @@ namespace SharedLocalModules.Tests
     // A radar state message: 2-byte id, then the struct's bytes.
     static void SendState(short id, object state)
     {
-      byte[] body = state as byte[];
-      if (body == null)
-      {
-        body = new byte[Marshal.SizeOf(state)];
-        GCHandle h = GCHandle.Alloc(body, GCHandleType.Pinned);
-        try { Marshal.StructureToPtr(state, h.AddrOfPinnedObject(), false); }
-        finally { h.Free(); }
-      }
-      SendUdp("RadarState", BitConverter.GetBytes(id).Concat(body).ToArray());
+      SendUdp("RadarState", BitConverter.GetBytes(id).Concat(Udp.StructBytes(state)).ToArray());
       Thread.Sleep(20);
     }
 
@@ -737,16 +722,6 @@ namespace SharedLocalModules.Tests
       return BitConverter.GetBytes(value);
     }
 
-    static byte[] Bytes(Action<System.IO.BinaryWriter> write)
-    {
-      var stream = new System.IO.MemoryStream();
-      using (var w = new System.IO.BinaryWriter(stream))
-      {
-        write(w);
-      }
-      return stream.ToArray();
-    }
-
     static bool WaitFor(Func<bool> condition, int timeoutMs = 3000) => Wait.Until(condition, timeoutMs);
 
     static Dictionary<string, string> LocalLastSet()
@@ -767,56 +742,6 @@ namespace SharedLocalModules.Tests
         {
           updater.Update(kv.Key, kv.Value);
         }
-      }
-    }
-
-    // The radar's control port: the commands RadarControl sends (2-byte id, then the arguments).
-    sealed class Radio : IDisposable
-    {
-      readonly UdpClient _Udp;
-      readonly List<byte[]> _Received = new List<byte[]>();
-      readonly Thread _Thread;
-
-      public Radio()
-      {
-        _Udp = new UdpClient();
-        _Udp.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-        _Udp.Client.Bind(new IPEndPoint(IPAddress.Loopback, Port("RadarControl")));
-        _Thread = new Thread(() =>
-        {
-          var from = new IPEndPoint(IPAddress.Any, 0);
-          try
-          {
-            while (true)
-            {
-              byte[] data = _Udp.Receive(ref from);
-              lock (_Received) { _Received.Add(data); }
-            }
-          }
-          catch (Exception) { }
-        }) { IsBackground = true };
-        _Thread.Start();
-      }
-
-      // The arguments of the next command with this id, or null.
-      public byte[] Expect(short command, int timeoutMs = 3000)
-      {
-        byte[] found = null;
-        WaitFor(() =>
-        {
-          lock (_Received)
-          {
-            found = _Received.FirstOrDefault(d => BitConverter.ToInt16(d, 0) == command);
-            if (found != null) _Received.Remove(found);
-          }
-          return found != null;
-        }, timeoutMs);
-        return found == null ? null : found.Skip(2).ToArray();
-      }
-
-      public void Dispose()
-      {
-        _Udp.Close();
       }
     }
 

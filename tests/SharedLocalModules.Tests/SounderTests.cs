@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Torrimex.Navsuite.Data.GlobalData;
 using Torrimex.Navsuite.DataCaching;
@@ -89,18 +86,18 @@ namespace SharedLocalModules.Tests
           byte depthStatus = (byte)(Sounder.SounderMode.DepthStatus + 1);
           SendState(Mode, new byte[] { 1, depthStatus, 3 });
           int range = Sounder.SounderSetup.RangeValue + 1000;
-          SendState(Setup, Bytes(w => { w.Write(range); w.Write(new byte[] { 1, 0, 2, 3, 4, 5, 1, 0, 7, 8 }); }));
+          SendState(Setup, Udp.Bytes(w => { w.Write(range); w.Write(new byte[] { 1, 0, 2, 3, 4, 5, 1, 0, 7, 8 }); }));
           int deviceId = Sounder.SounderProperties.DeviceID + 1;
-          SendState(Properties, Bytes(w =>
+          SendState(Properties, Udp.Bytes(w =>
           {
             foreach (int v in new[] { deviceId, 2, 3, 20000, 200, 50, 64 }) w.Write(v);
             w.Write((byte)1);
             foreach (int v in new[] { 4, 5, 6, 7, 8, 9, 20240115, 1230 }) w.Write(v);
           }));
           int trip = Sounder.Sensor.TripDistanceInM + 1;
-          SendState(SensorData, Bytes(w => { w.Write((byte)1); w.Write(55); w.Write(187); w.Write(trip); w.Write(99000); }));
+          SendState(SensorData, Udp.Bytes(w => { w.Write((byte)1); w.Write(55); w.Write(187); w.Write(trip); w.Write(99000); }));
           int calibration = Sounder.SensorSetup.SpeedCalibration + 1;
-          SendState(SensorSetupData, Bytes(w => { w.Write(calibration); w.Write(20); w.Write(-5); }));
+          SendState(SensorSetupData, Udp.Bytes(w => { w.Write(calibration); w.Write(20); w.Write(-5); }));
 
           Assert.True(WaitFor(() => Count(changed) == 5));
           Assert.Equal(new[] { typeof(SounderMode), typeof(SounderSetup), typeof(SounderProperties), typeof(Sensor), typeof(SensorSetup) },
@@ -217,7 +214,7 @@ namespace SharedLocalModules.Tests
     [MemberData(nameof(Commands))]
     public void CommandGoesToTheControlAddress(string name, Action<SounderHandler> call, int id, string args, bool identity)
     {
-      using (var sounder = new SounderPort())
+      using (var sounder = new CommandPort(Port("SounderControl")))
       {
         call(Sounder);
         byte[] data = sounder.Expect(id);
@@ -231,7 +228,7 @@ namespace SharedLocalModules.Tests
     [Fact]
     public void CommandsGoOnlyWhileTheNetworkIsUp()
     {
-      using (var sounder = new SounderPort())
+      using (var sounder = new CommandPort(Port("SounderControl")))
       {
         NetworkAvailabilityHandler.Instance.IsNetworkAvailable = false;
         try
@@ -252,7 +249,7 @@ namespace SharedLocalModules.Tests
     [Fact]
     public void KeepAliveGoesEvery2500ms()
     {
-      using (var sounder = new SounderPort())
+      using (var sounder = new CommandPort(Port("SounderControl")))
       {
         Guid identity = Identity(sounder);
         Thread.Sleep(5400);
@@ -298,7 +295,7 @@ namespace SharedLocalModules.Tests
       try
       {
         using (var pings = new PingRecorder())
-        using (var sounder = new SounderPort())
+        using (var sounder = new CommandPort(Port("SounderControl")))
         {
           SendUdp("SounderSpokeReceiver", PingPacket(Ping(3000, 777, 0, 1, 2, 8, 1, new byte[] { 5 })));
           Assert.True(WaitFor(() => pings.Count == 1));
@@ -309,7 +306,7 @@ namespace SharedLocalModules.Tests
           using (new StateRecorder(changed))
           {
             SensorSetup before = Sounder.SensorSetup;
-            SendState(SensorSetupData, Bytes(w => { w.Write(before.SpeedCalibration); w.Write(before.SpeedDampingFactor); w.Write(before.WaterTemperatureOffset + 1); }));
+            SendState(SensorSetupData, Udp.Bytes(w => { w.Write(before.SpeedCalibration); w.Write(before.SpeedDampingFactor); w.Write(before.WaterTemperatureOffset + 1); }));
             Assert.True(WaitFor(() => Count(changed) == 1));
             Restore(new object[] { before });
           }
@@ -319,7 +316,7 @@ namespace SharedLocalModules.Tests
       {
         DataCache.Instance.AccessDataCache(new PortShift(-shift));
       }
-      using (var sounder = new SounderPort())
+      using (var sounder = new CommandPort(Port("SounderControl")))
       {
         Sounder.QueryMode();
         Assert.NotNull(sounder.Expect(0xC202));
@@ -330,12 +327,7 @@ namespace SharedLocalModules.Tests
 
     #region input and helpers
 
-    static int Port(string client)
-    {
-      var settings = (SounderNetworkSettings)DataCache.Instance.GetDataSet(typeof(SounderNetworkSettings));
-      lock (settings)
-        return int.Parse(settings.Setting.FindBySettingName(client + "Port").SettingDefaultValue);
-    }
+    static int Port(string client) => Udp.Port<SounderNetworkSettings>(client);
 
     static void SendUdp(string client, byte[] data)
     {
@@ -358,19 +350,13 @@ namespace SharedLocalModules.Tests
         { typeof(Sensor), SensorData }, { typeof(SensorSetup), SensorSetupData }
       };
       foreach (object state in states)
-      {
-        var body = new byte[Marshal.SizeOf(state)];
-        GCHandle h = GCHandle.Alloc(body, GCHandleType.Pinned);
-        try { Marshal.StructureToPtr(state, h.AddrOfPinnedObject(), false); }
-        finally { h.Free(); }
-        SendState(ids[state.GetType()], body);
-      }
+        SendState(ids[state.GetType()], Udp.StructBytes(state));
     }
 
     // A ping packet: 8-byte header (version, server, byte order, ping count, max length), then the pings.
     static byte[] PingPacket(params byte[][] pings)
     {
-      return Bytes(w =>
+      return Udp.Bytes(w =>
       {
         w.Write((short)1); w.Write((short)1); w.Write((byte)0); w.Write((byte)pings.Length); w.Write((short)2000);
         foreach (byte[] p in pings) w.Write(p);
@@ -382,7 +368,7 @@ namespace SharedLocalModules.Tests
     // then the samples. fish: depth and size pairs.
     static byte[] Ping(int range, int depth, byte frequency, byte noiseFloor, byte maxAmplitude, byte bits, int samples, byte[] data, params int[] fish)
     {
-      return Bytes(w =>
+      return Udp.Bytes(w =>
       {
         w.Write(range); w.Write(samples); w.Write(depth); w.Write(frequency); w.Write(noiseFloor); w.Write(maxAmplitude); w.Write((byte)0);
         w.Write((short)1); w.Write((short)7); w.Write((byte)0); w.Write(bits); w.Write((short)50);
@@ -395,23 +381,13 @@ namespace SharedLocalModules.Tests
       });
     }
 
-    static byte[] Bytes(Action<System.IO.BinaryWriter> write)
-    {
-      var stream = new System.IO.MemoryStream();
-      using (var w = new System.IO.BinaryWriter(stream))
-      {
-        write(w);
-      }
-      return stream.ToArray();
-    }
-
     static string Hex(IEnumerable<byte> data)
     {
       return string.Concat(data.Select(b => b.ToString("X2")));
     }
 
     // The handler's client identity, from the depth range command it sends (only this process calls it).
-    static Guid Identity(SounderPort sounder)
+    static Guid Identity(CommandPort sounder)
     {
       Sounder.SetDepthRange(false, 2000);
       return new Guid(sounder.Expect(0xC103).Take(16).ToArray());
@@ -441,66 +417,6 @@ namespace SharedLocalModules.Tests
           if (row.SettingName.EndsWith("Port"))
             row.SettingDefaultValue = (int.Parse(row.SettingDefaultValue) + _Shift).ToString();
         return null;
-      }
-    }
-
-    // The sounder's control port: the commands SounderControl sends (2-byte id, then the arguments).
-    sealed class SounderPort : IDisposable
-    {
-      readonly UdpClient _Udp;
-      readonly List<KeyValuePair<DateTime, byte[]>> _Received = new List<KeyValuePair<DateTime, byte[]>>();
-
-      public SounderPort()
-      {
-        _Udp = new UdpClient();
-        _Udp.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-        _Udp.Client.Bind(new IPEndPoint(IPAddress.Loopback, Port("SounderControl")));
-        new Thread(() =>
-        {
-          var from = new IPEndPoint(IPAddress.Any, 0);
-          try
-          {
-            while (true)
-            {
-              byte[] data = _Udp.Receive(ref from);
-              lock (_Received) _Received.Add(new KeyValuePair<DateTime, byte[]>(DateTime.UtcNow, data));
-            }
-          }
-          catch (Exception) { }
-        }) { IsBackground = true }.Start();
-      }
-
-      // The arguments of the next command with this id, or null.
-      public byte[] Expect(int command, int timeoutMs = 3000)
-      {
-        byte[] found = null;
-        WaitFor(() =>
-        {
-          lock (_Received)
-          {
-            int i = _Received.FindIndex(r => BitConverter.ToUInt16(r.Value, 0) == command);
-            if (i >= 0)
-            {
-              found = _Received[i].Value;
-              _Received.RemoveAt(i);
-            }
-          }
-          return found != null;
-        }, timeoutMs);
-        return found == null ? null : found.Skip(2).ToArray();
-      }
-
-      // Arrival times and arguments of the commands with this id received so far.
-      public List<KeyValuePair<DateTime, byte[]>> Received(int command)
-      {
-        lock (_Received)
-          return _Received.Where(r => BitConverter.ToUInt16(r.Value, 0) == command)
-            .Select(r => new KeyValuePair<DateTime, byte[]>(r.Key, r.Value.Skip(2).ToArray())).ToList();
-      }
-
-      public void Dispose()
-      {
-        _Udp.Close();
       }
     }
 
