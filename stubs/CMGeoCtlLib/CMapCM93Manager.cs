@@ -1,7 +1,7 @@
-// Stand-in for the host's C-MAP interop CMGeoCtlLib: the chart manager. Keeps the state src sets
-// (palette, attached views and their symbolization, properties) and serves one chart database.
+// Stand-in for the host's C-MAP interop CMGeoCtlLib: the chart manager. It serves one chart
+// database once initialised; properties, attached views and their symbolization are taken and
+// not kept, as nothing here draws charts.
 using System;
-using System.Collections.Generic;
 using CMapSDKInterop.GeoDatabase;
 
 namespace CMGeoCtlLib
@@ -21,9 +21,6 @@ namespace CMGeoCtlLib
 
   public class CMapCM93ManagerClass : CMapCM93Manager
   {
-    private readonly Dictionary<int, object> _Properties = new Dictionary<int, object>();
-    private readonly Dictionary<object, string> _Controls = new Dictionary<object, string>();
-    private readonly Dictionary<string, string> _Symbolization = new Dictionary<string, string>();
     private CM93v3DatabaseClass _Database;
     private string _AppName;
 
@@ -39,7 +36,6 @@ namespace CMGeoCtlLib
     public void set_Property(int property, object value)
     {
       CheckInitialized();
-      _Properties[property] = value;
     }
 
     public void GetDatabase(object name, out object database, out object databaseType)
@@ -58,25 +54,19 @@ namespace CMGeoCtlLib
     public void AttachControl(object control, string options, string viewName)
     {
       CheckInitialized();
-      if (control != null)
-        _Controls[control] = viewName;
     }
 
     public void DetachControl(object control)
     {
-      if (control != null)
-        _Controls.Remove(control);
     }
 
     public void PutSymbolization(string symbolization, string viewName)
     {
       CheckInitialized();
-      _Symbolization[viewName ?? string.Empty] = symbolization;
     }
 
     public void Close()
     {
-      _Controls.Clear();
       _Database = null;
       _AppName = null;
     }

@@ -1,7 +1,6 @@
 // Stand-in for the host's Torrimex.Navsuite.Common: thread helpers. The host has no UI thread here, so
 // "GUI" work runs serialized under one lock: synchronously on the caller, or queued on the thread pool.
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using System.Threading;
@@ -54,17 +53,11 @@ namespace Torrimex.Navsuite.Common
     }
   }
 
-  // Keeps the ids and names of the long-running threads that registered themselves.
+  // The host's monitor of long-running threads; nothing here reads what they register.
   public static class ThreadMonitor
   {
-    static readonly Dictionary<int, string> _Threads = new Dictionary<int, string>();
-
     public static void LogThreadID(Thread thread)
     {
-      lock (_Threads)
-      {
-        _Threads[thread.ManagedThreadId] = thread.Name;
-      }
     }
   }
 

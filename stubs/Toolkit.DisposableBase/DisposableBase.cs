@@ -16,11 +16,6 @@ namespace Torrimex.Toolkit.DisposableBase
 
     private readonly object _DisposeSync = new object();
 
-    public bool IsDisposed
-    {
-      get { return _Disposed; }
-    }
-
     public void Dispose()
     {
       lock (_DisposeSync)
