@@ -206,10 +206,12 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
                         
                     }
                     
-                    if (item.CurrentState.FailedToRaiseAlarm)
+                    if (raiseAlarm && item.CurrentState.FailedToRaiseAlarm)
                     {
                         item.CurrentState.FailedToRaiseAlarm = !handler.RaiseAISDangerousAlarm(item.ID);
                     }
+                    if (!raiseAlarm)
+                        return false;
                     
                     return true;
                 }
