@@ -52,13 +52,13 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 if (_Target.TargetStruct.TrueTarget != 1)
                 {
                     return globeCalc.Travel(_VesselInfo.VesselPosition,
-                                            Angle.Deg(Convert.ToDouble(_Target.TargetStruct.RelBearing / 10 + _VesselInfo.VesselHeading.InDeg)),
+                                            Angle.Deg(Convert.ToDouble(_Target.TargetStruct.RelBearing) / 10 + _VesselInfo.VesselHeading.InDeg),
                                             Distance.Meters(_Target.TargetStruct.RelDistance));
                 }
                 else
                 {
                     return globeCalc.Travel(_VesselInfo.VesselPosition,
-                                            Angle.Deg(Convert.ToDouble(_Target.TargetStruct.TrueBearing / 10)),
+                                            Angle.Deg(Convert.ToDouble(_Target.TargetStruct.TrueBearing) / 10),
                                             Distance.Meters(_Target.TargetStruct.TrueDistance));
                 }
             }
