@@ -1238,7 +1238,7 @@ namespace NavSdk
 					lateDate = hdr.Issued;
 
 				//Test for item being the last entry in the last NavList = lastDate
-				if (rc == lateDate)
+				if (hdr.Issued == lateDate)
 				{
 					//Only item group (Issued==latedate) of last NavList match
 					isUpdated = true;
