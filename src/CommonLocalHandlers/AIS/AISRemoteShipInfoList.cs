@@ -95,7 +95,12 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
     public void Clear()
     {
       if (this._List != null)
-        this._List.Clear();
+      {
+        lock (this._List)
+        {
+          this._List.Clear();
+        }
+      }
     }
 
     // update for key
