@@ -42,7 +42,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
           IGlobeCalc globecalc = GlobeCalc.Instance(Curve.Geodetic);
 
           return globecalc.Travel(vInfo.VesselPosition,
-            Angle.Deg(Convert.ToDouble(_Target.TargetStruct.RelBearing / 10 + vInfo.VesselHeading.InDeg)),
+            Angle.Deg(Convert.ToDouble(_Target.TargetStruct.RelBearing) / 10.0 + vInfo.VesselHeading.InDeg),
             Distance.Meters(_Target.TargetStruct.RelDistance));
         }
       }
