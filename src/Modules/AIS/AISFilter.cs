@@ -165,6 +165,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
 
         protected override bool DoFilter(AISRemoteShipInfo item)
         {
+            if (!item.GroundVector.HasValue) return false;
+
             bool result = item.GroundVector.Value.Speed.InMetersPerSecond >= SharedModuleManager.AISHandler.FilterSpeedMin;
             return result;
         }
