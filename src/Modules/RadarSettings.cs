@@ -813,6 +813,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 					TargetType = (TargetTypeEnum)Enum.Parse(typeof(TargetTypeEnum), settings.GetValue("TargetType"), true);
 					EnableTargetTrail = Convert.ToBoolean(settings.GetValue("TargetTrailEnabled"));
 					TargetTrailValue = Convert.ToInt32(settings.GetValue("TargetTrailValue"));
+					TargetExpansion = Convert.ToBoolean(settings.GetValue("TargetExpansionEnabled"));
 
 					RangeLocal = Convert.ToInt32(settings.GetValue("Range"));
 				}
@@ -867,6 +868,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 TargetType = (TargetTypeEnum)Enum.Parse(typeof(TargetTypeEnum), settings.GetDefaultValue("TargetType"), true);
                 EnableTargetTrail = Convert.ToBoolean(settings.GetDefaultValue("TargetTrailEnabled"));
                 TargetTrailValue = Convert.ToInt32(settings.GetDefaultValue("TargetTrailValue"));
+                TargetExpansion = Convert.ToBoolean(settings.GetDefaultValue("TargetExpansionEnabled"));
 
                 RangeLocal = Convert.ToInt32(settings.GetDefaultValue("Range"));
             }
