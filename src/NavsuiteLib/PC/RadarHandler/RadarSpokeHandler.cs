@@ -172,10 +172,12 @@ using Torrimex.Navsuite.ServerStatusTracking;
 			get { return _Enabled; }
 			set
 			{
-				if (_Enabled == value || _Receiver == null)
+				if (_Enabled == value)
 					return;
 
 				_Enabled = value;
+				if (_Receiver == null)
+					return;
 				if (_Enabled)
 				{
 					_Receiver.Listen();
@@ -452,6 +454,8 @@ using Torrimex.Navsuite.ServerStatusTracking;
 			{
 				EventMediatorFacade.Unsubscribe(this);
 				SettingsManager.Instance.Unregister(this);
+				NetworkAvailabilityHandler.Instance.NetworkAvailable -= OnNetworkAvailable;
+				NetworkAvailabilityHandler.Instance.NetworkUnavailable -= OnNetworkUnavailable;
 
 				_Enabled = false;
 
