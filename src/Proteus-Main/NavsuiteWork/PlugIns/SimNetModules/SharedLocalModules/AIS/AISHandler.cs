@@ -326,7 +326,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
         {
             lock (_SyncRoot)
             {
-                StartListening();
+                if (Enabled)
+                    StartListening();
             }
         }
 
@@ -384,7 +385,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
         {
             try
             {
-                if (!_CanvasList.Contains(canvas))
+                bool added = !_CanvasList.Contains(canvas);
+                if (added)
                     _CanvasList.Add(canvas);
 
                 Layer layer = canvas.GetLayer("AIS");
@@ -396,6 +398,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
                     layer.Add(shape);
                     canvas.Add(layer);
                 }
+                else if (added)
+                    layer.Add(new AISShape(canvas));
             }
             catch (Exception ex)
             {
