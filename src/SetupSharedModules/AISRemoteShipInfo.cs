@@ -580,6 +580,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
                 {
                     return (Math.Sign(x.Value.InSeconds - y.Value.InSeconds));
                 }
+                if (x.HasValue) return -1;
+                if (y.HasValue) return 1;
                 return 0;
             }
         }
@@ -605,6 +607,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
                 {
                     return (Math.Sign(x.Value.InMeters - y.Value.InMeters));
                 }
+                if (x.HasValue) return -1;
+                if (y.HasValue) return 1;
                 return 0;
             }
         }
@@ -615,7 +619,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
 
             public int Compare(AISRemoteShipInfo x, AISRemoteShipInfo other)
             {
-                if (x == null || other == null || !x.GroundVector.HasValue || !other.GroundVector.HasValue)
+                if (x == null || other == null)
                     return 0;
                 if (x != null && other != null && x.GroundVector.HasValue && other.GroundVector.HasValue)
                 {
@@ -628,6 +632,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
                     else
                         return 1;
                 }
+                if (x.GroundVector.HasValue) return -1;
+                if (other.GroundVector.HasValue) return 1;
 
                 return 0;
             }
@@ -641,7 +647,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
 
             public int Compare(AISRemoteShipInfo x, AISRemoteShipInfo other)
             {
-                if (x == null || other == null || !x.GroundVector.HasValue || !other.GroundVector.HasValue)
+                if (x == null || other == null)
                     return 0;
                 if (x != null && other != null && x.GroundVector.HasValue && other.GroundVector.HasValue)
                 {
@@ -654,6 +660,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
                     else
                         return 1;
                 }
+                if (x.GroundVector.HasValue) return -1;
+                if (other.GroundVector.HasValue) return 1;
 
                 return 0;
             }
@@ -670,6 +678,9 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
                 {
                     return x.Distance.CompareTo(other.Distance);
                 }
+                if (x == null || other == null) return 0;
+                if (x.Position.HasValue) return -1;
+                if (other.Position.HasValue) return 1;
 
                 return 0;
             }
@@ -689,6 +700,9 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
                         return 0;
                     else return (Math.Abs(x.Bearing.InDeg) < Math.Abs(other.Bearing.InDeg)) ? -1 : 1;
                 }
+                if (x == null || other == null) return 0;
+                if (x.Position.HasValue) return -1;
+                if (other.Position.HasValue) return 1;
 
                 return 0;
             }
