@@ -243,15 +243,15 @@ namespace Torrimex.Navsuite.SharedLocalModules
                     break;
                 case TrackEventType.ShowDirection:
                     track = Track(trackID);
-                    track.ShowDirection = true;
+                    if (track != null) track.ShowDirection = true;
                     break;
                 case TrackEventType.HideDirection:
                     track = Track(trackID);
-                    track.ShowDirection = false;
+                    if (track != null) track.ShowDirection = false;
                     break;
                 case TrackEventType.Renamed:
                     track = Track(trackID);
-                    track.Name = args;
+                    if (track != null) track.Name = args;
                     break;
                 default:
                     return;
