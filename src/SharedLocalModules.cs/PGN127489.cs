@@ -402,8 +402,13 @@ namespace Torrimex.Navsuite.SharedLocalModules.Nmea2000
             if (num != null)
             {
                 num.SetScaledVal((int)data.TotalEngineHours); 
-                num.Valid = true;
-                Touch(num);
+                if (data.TotalEngineHours > 0xFFFFFFFC)
+                    num.Valid = false;
+                else
+                {
+                    num.Valid = true;
+                    Touch(num);
+                }
             }
         }
         #endregion
