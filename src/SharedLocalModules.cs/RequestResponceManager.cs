@@ -117,6 +117,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.RequestResponce
             {
                 if (!_RequestSent)
                     return;
+                if (target != _TargetType)
+                    return;
                 _WaitForResponse.Stop();
                 _TimeOut = false;
                 _ResponseReceived = true;
