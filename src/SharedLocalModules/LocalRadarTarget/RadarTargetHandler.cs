@@ -557,7 +557,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 			get { return _HistoryLength; }
 			set
 			{
-				if (_HistoryLength != value)
+				if (_HistoryLength != value && _NTControl != null)
 				{
 					_NTControl.SetHistoryLength(value);
 				}
@@ -569,7 +569,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 			get { return _VectorLength; }
 			set
 			{
-				if (_VectorLength != value)
+				if (_VectorLength != value && _NTControl != null)
 				{
 					_NTControl.SetVectorLength(value);	
 				}
@@ -581,7 +581,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 			get { return _DangerZoneInM; }
 			set
 			{
-				if (_DangerZoneInM != value)
+				if (_DangerZoneInM != value && _NTControl != null)
 				{
 					_NTControl.SetDangerZoneDistance(value);
 				}
@@ -593,7 +593,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 			get { return _DangerZoneInSec; }
 			set
 			{
-				if (_DangerZoneInSec != value)
+				if (_DangerZoneInSec != value && _NTControl != null)
 				{
 					_NTControl.SetDangerZoneTime(value);
 				}
@@ -657,7 +657,8 @@ namespace Torrimex.Navsuite.SharedLocalModules
 
 		public void AcquireTarget(int range, int bearing, bool motion, int type)
 		{
-			_NTControl.AquireTarget(0, range, bearing, motion, type);
+			if (_NTControl != null)
+				_NTControl.AquireTarget(0, range, bearing, motion, type);
 		}
 
 		//******************************
@@ -692,14 +693,16 @@ namespace Torrimex.Navsuite.SharedLocalModules
 
 		public void DeleteTarget(int id)
 		{
-			_NTControl.CancelTarget(id);
+			if (_NTControl != null)
+				_NTControl.CancelTarget(id);
 		}
 
 		//******************************
 
 		public void DeleteAllTargets()
 		{
-			_NTControl.CancelAll();
+			if (_NTControl != null)
+				_NTControl.CancelAll();
 		}
 		#endregion
 
@@ -790,13 +793,19 @@ namespace Torrimex.Navsuite.SharedLocalModules
 			{
 				lock (this._SyncRoot)
 				{
-					if (!_IsSubscribed)// shut down before the resume first,lifecycle manager issue
+					if (_IsSubscribed)// shut down before the resume first,lifecycle manager issue
 					{
 						EventMediatorFacade.Unsubscribe(this);
 						_IsSubscribed = false;
 					}
 
 					_IsSubscribed = false;
+
+					if (_NetworkAvailabilityHandler != null)
+					{
+						_NetworkAvailabilityHandler.NetworkAvailable -= new NetworkAvailabilityHandler.AvailabilityChangedHandler(OnNetworkOrMasterAvailable);
+						_NetworkAvailabilityHandler.NetworkUnavailable -= new NetworkAvailabilityHandler.AvailabilityChangedHandler(OnNetworkOrMasterAvailable);
+					}
 
 					// Stop local threads
 					StopListening();
