@@ -35,6 +35,7 @@ namespace SharedLocalModules.Tests
     // "channel=value", value being raw / Scale (temperatures in °C, rudder in degrees).
     [Theory]
     [InlineData(127488u, "01 70 17 78 00 05 FF FF", "Engine.Speed#1=1500;Engine.BoostPressure#1=120;Engine.TiltTrim#1=5")]
+    [InlineData(127488u, "02 70 17 78 00 FB FF FF", "Engine.TiltTrim#2=-5")]
     [InlineData(127489u, "01 5E 01 2F 0E E7 8B 8C 05 7D 00 20 C9 43 00 5A 00 2C 01 FF 03 00 01 00 37 3C",
       "Engine.OilPressure#1=350;Engine.OilTemp#1=89.95;Engine.Temp#1=85;Engine.AlternatorPotential#1=14.2;Engine.FuelRate#1=12.5;" +
       "Engine.TotalHours#1=1234;Engine.CoolantPressure#1=90;Engine.FuelPressure#1=300;Engine.PercentLoad#1=55;Engine.PercentTorque#1=60")]
@@ -86,7 +87,7 @@ namespace SharedLocalModules.Tests
     // other fields of the same frame are valid.
     [Theory]
     [InlineData(127488u, "06 FF FF 78 00 05 FF FF", "Engine.Speed#6", "Engine.BoostPressure#6")]
-    [InlineData(127488u, "07 70 17 78 00 FD FF FF", "Engine.TiltTrim#7", "Engine.Speed#7")]
+    [InlineData(127488u, "07 70 17 78 00 7F FF FF", "Engine.TiltTrim#7", "Engine.Speed#7")]
     [InlineData(127489u, "06 5E 01 2F 0E E7 8B 8C 05 FF 7F 20 C9 43 00 5A 00 2C 01 FF 03 00 01 00 7F 3C", "Engine.FuelRate#6", "Engine.AlternatorPotential#6")]
     [InlineData(127489u, "07 5E 01 2F 0E E7 8B 8C 05 7D 00 20 C9 43 00 5A 00 2C 01 FF 03 00 01 00 37 FF", "Engine.PercentTorque#7", "Engine.PercentLoad#7")]
     [InlineData(127245u, "06 02 FF 7F 97 FC FF FF", "Rudder.AngleOrder#6", "Rudder.Position#6")]

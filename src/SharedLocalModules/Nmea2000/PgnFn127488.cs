@@ -84,8 +84,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.Nmea2000
             SimVarNumMultyInstance tiltTrim = SimNetVariables.EngineTiltTrimVarNums[channelId];
             if (tiltTrim != null)
             {
-                tiltTrim.SetScaledVal(data.EngineTiltTrim);
-                if (data.EngineTiltTrim > 124)
+                tiltTrim.SetScaledVal((sbyte)data.EngineTiltTrim);
+                if ((sbyte)data.EngineTiltTrim > 124)
                     tiltTrim.Valid = false;
                 else
                 {
