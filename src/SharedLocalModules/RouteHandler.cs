@@ -298,8 +298,12 @@ namespace Torrimex.Navsuite.SharedLocalModules
                     DeleteRouteLocally(routeID);
                     break;
                 case RouteEventType.Rename:
-                    Route(routeID).Name = (string)details[0];
-                    EventMediatorFacade.Publish(new LocalRouteEventArgs(routeID, LocalRouteEventTypeEnum.Update));
+                    route = Route(routeID);
+                    if (route != null)
+                    {
+                        route.Name = (string)details[0];
+                        EventMediatorFacade.Publish(new LocalRouteEventArgs(routeID, LocalRouteEventTypeEnum.Update));
+                    }
                     break;
             }
         }
