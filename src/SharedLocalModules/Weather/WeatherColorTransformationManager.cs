@@ -214,7 +214,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 }
 
                 int minCodeIndex = 0;
-                if (_IsColorVisibleLowRangeSet && _ColorVisibleLowRange < maxCodeIndex)
+                if (_IsColorVisibleLowRangeSet && _ColorVisibleLowRange <= maxCodeIndex)
                 {
                     minCodeIndex = _ColorVisibleLowRange;
                 }
