@@ -523,7 +523,8 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 }
                 if (points.Count == 0) return;
 
-                graphics.DrawCurve(g.Pen, points.ToArray());
+                if (points.Count > 1)
+                    graphics.DrawCurve(g.Pen, points.ToArray());
                 graphics.DrawString(item.name, this._Canvas.Font, g.Brush, points[0].X, points[0].Y);
             }
         }
