@@ -255,10 +255,12 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 !_OverlayInfo.IsPaletteVisible)
                 return;
 
-            Bitmap image = GetPaletteImage(graphics);
-            if (image == null) return;
-            location.Y -= image.Height;
-            graphics.DrawImage(image, location);
+            using (Bitmap image = GetPaletteImage(graphics))
+            {
+                if (image == null) return;
+                location.Y -= image.Height;
+                graphics.DrawImage(image, location);
+            }
         }
 
         protected virtual Bitmap CreateColorPaletteBitmap(ColorPalette palette)
@@ -630,7 +632,10 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 Boolean oldEnable = _Enable;
                 _Enable = false;
                 if (_WeatherProductID == NavPID.NAV_NULL_PRODUCT_ID)
+                {
+                    _Enable = oldEnable;
                     return;
+                }
 
                 NavSdk.NavWeather data = SharedModuleManager.WeatherHandler.NavWeather;
                 if (data != null)
