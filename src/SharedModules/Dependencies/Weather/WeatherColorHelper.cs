@@ -11,7 +11,7 @@ namespace Torrimex.Navsuite.SharedLocalModules {
         #region >>>> UTILS
 
         public static void SetColorThreshold(Color c, ref ImageAttributes attr) {
-            float i = (float)(c.R * 0.299 + c.G * 0.587 + c.B * 0.114);
+            float i = (float)((c.R * 0.299 + c.G * 0.587 + c.B * 0.114) / 255.0);
             if(attr == null)
                 attr = new ImageAttributes();
             attr.SetThreshold(i, ColorAdjustType.Bitmap);
