@@ -238,10 +238,10 @@ namespace Torrimex.Navsuite.UserObjects
             o.ZoneFlags = a.Length > 1 ? (ZoneFlags)a[1] : ZoneFlags.None;
             break;
           case UserObjectAction.SetDepth:
-            o.Depth = (Depth)a[a.Length - 1];
+            o.Depth = (Depth)a[0];
             break;
           case UserObjectAction.SetWaterTemp:
-            o.WaterTemperature = (Temperature)a[a.Length - 1];
+            o.WaterTemperature = (Temperature)a[0];
             break;
         }
         raise = raise ?? NavObjectEventType.Update;

@@ -284,6 +284,8 @@ namespace Torrimex.Navsuite.SharedLocalModules
 				{
 					RetrieveUserObjects(guid, true);
 					uo = (UserObject)_UserObjects[guid];
+					if (uo == null)
+						return;
 				}
 				else
 				{
@@ -547,7 +549,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 		public void SetMeasurements(Guid id, Depth depth, Temperature water)
 		{
 			UserObjectCmd cmd = new UserObjectCmd(UserObjectAction.SetDepth, id, depth);
-			cmd.Next(UserObjectAction.SetWaterTemp, id, water);
+			cmd.Next(UserObjectAction.SetWaterTemp, water);
 
 			Exception exc;
 			ModelServerFacade.TryExecuteCommand(cmd, out exc);
