@@ -125,6 +125,8 @@ namespace Torrimex.Navsuite.SharedLocalModules
 			}
 			catch (Exception)
 			{
+				if (_GeoMultiDB != null && Marshal.IsComObject(_GeoMultiDB)) Marshal.FinalReleaseComObject(_GeoMultiDB);
+				_GeoMultiDB = null;
 				return false;
 			}
 
