@@ -122,8 +122,14 @@ namespace Torrimex.Navsuite.SharedLocalModules.Nmea2000
             simVarNum = (SimNetVariables.BatteryTempVarNums.ContainsKey(channelIDString)) ? SimNetVariables.BatteryTempVarNums[channelIDString] : null;
 			if (simVarNum != null) {
 				simVarNum.Value = Temperature.Kelvin((double) data.BatteryTemperature / simVarNum.Scale).InCelsius;
-				simVarNum.Valid = true;
-				Touch(simVarNum);
+
+				// Invalid data
+				if ( data.BatteryTemperature > 65532 ) {
+					simVarNum.Valid = false;
+				} else {
+					simVarNum.Valid = true;
+					Touch(simVarNum);
+				}
 			}
 		}
 
