@@ -91,7 +91,7 @@ namespace NavSdk
 				return;
 			}
 			if (_OnLine) return;
-			if (_Thread != null && _Thread.IsAlive)
+			if (_Thread != null && (_Thread.ThreadState & ThreadState.Unstarted) != 0)
 			{
 				_OnLine = true;
 				_IsReceivingData = false;
