@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Torrimex.Navsuite.Geo;
 using Torrimex.Toolkit.LanguageTranslation;
@@ -95,13 +96,13 @@ namespace Torrimex.Navsuite.SharedLocalModules.PositionGen
 			GroupCollection g = m.Groups;
 			GlobePoint p = GetPosition( m );
 
-			double sog = double.Parse( g["SOG"].Value );
-			double cog = double.Parse( g["COG"].Value );
+			double sog = double.Parse( g["SOG"].Value, CultureInfo.InvariantCulture );
+			double cog = g["COG"].Success ? double.Parse( g["COG"].Value, CultureInfo.InvariantCulture ) : 0;
 			Vector courseSpeed = new Vector( Angle.Deg( cog ), Speed.Knots( sog ) );
 			Vector headingSpeed = _Heading.InDeg == _Uninitialized ? courseSpeed : new Vector( _Heading, courseSpeed.Speed );
 			if( g["MagVar"].Success )
 			{
-				double magVar = double.Parse( g["MagVar"].Value );
+				double magVar = double.Parse( g["MagVar"].Value, CultureInfo.InvariantCulture );
 				if( g["MagEW"].Value == "W" ) magVar = -magVar;
 				_MagVar = magVar;
 			}
@@ -116,7 +117,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.PositionGen
 			GroupCollection g = m.Groups;
 
 			bool mag = g["MT"].Value == "M";
-			double hdg = double.Parse( g["Heading"].Value );
+			double hdg = double.Parse( g["Heading"].Value, CultureInfo.InvariantCulture );
 			if( mag ) hdg += _MagVar;
 			_Heading = Angle.Deg( hdg );
 
@@ -128,9 +129,9 @@ namespace Torrimex.Navsuite.SharedLocalModules.PositionGen
 		{
 			GroupCollection g = m.Groups;
 
-			double sogKn = double.Parse( g["SogKn"].Value );
-			double cogT = double.Parse( g["CogT"].Value );
-			double cogM = double.Parse( g["CogM"].Value );
+			double sogKn = double.Parse( g["SogKn"].Value, CultureInfo.InvariantCulture );
+			double cogT = double.Parse( g["CogT"].Value, CultureInfo.InvariantCulture );
+			double cogM = double.Parse( g["CogM"].Value, CultureInfo.InvariantCulture );
 			_MagVar = cogT - cogM;
 			_Sog = Speed.Knots( sogKn );
 			_Cog = Angle.Deg( cogT );
@@ -153,10 +154,10 @@ namespace Torrimex.Navsuite.SharedLocalModules.PositionGen
 		{
 			GroupCollection g = m.Groups;
 			int latDeg = int.Parse( g["LatDeg"].Value );
-			double lat = latDeg + double.Parse( g["LatMin"].Value ) / 60;
+			double lat = latDeg + double.Parse( g["LatMin"].Value, CultureInfo.InvariantCulture ) / 60;
 			if( g["LatNS"].Value == "S" ) lat = -lat;
 			int lonDeg = int.Parse( g["LonDeg"].Value );
-			double lon = lonDeg + double.Parse( g["LonMin"].Value ) / 60;
+			double lon = lonDeg + double.Parse( g["LonMin"].Value, CultureInfo.InvariantCulture ) / 60;
 			if( g["LonEW"].Value == "W" ) lon = -lon;
 
 			return new GlobePoint( Angle.Deg( lat ), Angle.Deg( lon ) );
