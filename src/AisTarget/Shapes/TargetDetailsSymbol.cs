@@ -23,7 +23,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
             {
                 IGlobeCalc globeCalc = GlobeCalc.Instance(Curve.Loxodrome);
                 return globeCalc.Travel(vInfo.VesselPosition,
-                                        Angle.Deg(Convert.ToDouble(_Target.TargetStruct.RelBearing / 10 + vInfo.VesselHeading.InDeg)),
+                                        Angle.Deg(Convert.ToDouble(_Target.TargetStruct.RelBearing) / 10 + vInfo.VesselHeading.InDeg),
                                         Distance.Meters(_Target.TargetStruct.RelDistance));
             }
 
