@@ -361,6 +361,8 @@ namespace Torrimex.Navsuite.SharedLocalModules
 					}
 					_IsSubscribed = false;
 					_IsShutDowned = true;
+					NetworkAvailabilityHandler.Instance.NetworkAvailable -= OnNetworkAvailable;
+					NetworkAvailabilityHandler.Instance.NetworkUnavailable -= OnNetworkUnavailable;
 
 					StopWatchServer();
 
