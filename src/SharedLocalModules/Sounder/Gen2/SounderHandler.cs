@@ -135,6 +135,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.Sounder
          lock (_SyncRoot)
          {
             EventMediatorFacade.Unsubscribe(this);
+            NetworkAvailabilityHandler.Instance.NetworkAvailable -= new NetworkAvailabilityHandler.AvailabilityChangedHandler(OnNetworkAvailable);
+            NetworkAvailabilityHandler.Instance.NetworkUnavailable -= new NetworkAvailabilityHandler.AvailabilityChangedHandler(OnNetworkUnavailable);
             _Enabled = false;
             StopWatchDog();
             StopWatchServer();
