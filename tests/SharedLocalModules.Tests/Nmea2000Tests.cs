@@ -90,6 +90,8 @@ namespace SharedLocalModules.Tests
     [InlineData(127488u, "07 70 17 78 00 7F FF FF", "Engine.TiltTrim#7", "Engine.Speed#7")]
     [InlineData(127489u, "06 5E 01 2F 0E E7 8B 8C 05 FF 7F 20 C9 43 00 5A 00 2C 01 FF 03 00 01 00 7F 3C", "Engine.FuelRate#6", "Engine.AlternatorPotential#6")]
     [InlineData(127489u, "07 5E 01 2F 0E E7 8B 8C 05 7D 00 20 C9 43 00 5A 00 2C 01 FF 03 00 01 00 37 FF", "Engine.PercentTorque#7", "Engine.PercentLoad#7")]
+    [InlineData(127489u, "08 5E 01 2F 0E E7 8B 8C 05 7D 00 FF FF FF FF 5A 00 2C 01 FF 03 00 01 00 37 3C", "Engine.TotalHours#8", "Engine.OilPressure#8")]
+    [InlineData(127508u, "05 04 05 37 00 FF FF 07", "Battery.Temp#5", "Battery.Voltage#5")]
     [InlineData(127245u, "06 02 FF 7F 97 FC FF FF", "Rudder.AngleOrder#6", "Rudder.Position#6")]
     [InlineData(127505u, "06 FF 7F D0 07 00 00 FF", "Tank.FuelLevel#6", "Tank.Capacity#6")]
     [InlineData(127508u, "06 FF 7F 37 00 77 74 07", "Battery.Voltage#6", "Battery.Current#6")]
