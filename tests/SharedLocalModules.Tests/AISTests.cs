@@ -388,7 +388,12 @@ namespace SharedLocalModules.Tests
       Ais.AISUpdateSafetyMessageEvent += onMessage;
       try
       {
+        GlobalProperties.Instance.AISEnabled = false;
         Ais.SimulationOn = true;
+        EventMediatorFacade.Publish(new AISSimulateChangedEventArgs(true));
+        Thread.Sleep(1000);                                 // two ticks of the simulator
+        Assert.Equal(0, updates);                           // AIS switched off: not fed
+        GlobalProperties.Instance.AISEnabled = true;
         EventMediatorFacade.Publish(new AISSimulateChangedEventArgs(true));
         int types = Enum.GetValues(typeof(AISShipType)).Length;
         Assert.True(Until(() => updates >= types && messages >= types));
@@ -404,6 +409,7 @@ namespace SharedLocalModules.Tests
       }
       finally
       {
+        GlobalProperties.Instance.AISEnabled = true;
         Ais.SimulationOn = false;
         EventMediatorFacade.Publish(new AISSimulateChangedEventArgs(false));
         Ais.AISUpdateEvent -= onUpdate;
@@ -478,6 +484,8 @@ namespace SharedLocalModules.Tests
         Ais.DetachCanvas(canvas);
         Assert.Empty(canvas.GetLayer("AIS").Shapes);
         Assert.DoesNotContain(canvas, Ais.CanvasList);
+        Ais.AttachCanvas(canvas);
+        Assert.IsType<AISShape>(Assert.Single(canvas.GetLayer("AIS").Shapes));
       }
       finally
       {
@@ -555,8 +563,10 @@ namespace SharedLocalModules.Tests
     [InlineData(211000072, 900, 30, true, false, false)]
     [InlineData(211000073, 1000, 17, true, false, false)]
     [InlineData(211000074, 1000, 30, false, true, false)]
+    [InlineData(211000075, 1000, 30, true, false, false)]   // own ship's MMSI
     public void DangerousByCpaAndTcpaLimits(uint mmsi, double cpaMinMeters, int tcpaMinMinutes, bool alarmOn, bool dangerous, bool alarm)
     {
+      GlobalProperties.Instance.AISMMSI = 211000075;
       Ais.CPAMin = cpaMinMeters;
       Ais.TCPAMin = tcpaMinMinutes;
       Ais.DangerousShipAlarmOn = alarmOn;
@@ -574,6 +584,7 @@ namespace SharedLocalModules.Tests
       }
       finally
       {
+        GlobalProperties.Instance.AISMMSI = 0;
         Ais.CPAMin = 1852;
         Ais.TCPAMin = 30;
         Ais.DangerousShipAlarmOn = true;
@@ -584,14 +595,14 @@ namespace SharedLocalModules.Tests
 
     // Own ship still; three ships whose every sort key orders them differently.
     [Theory]
-    [InlineData(AISDataSort.AIS_SORT_NAME, "ALPHA BRAVO CHARLIE")]
-    [InlineData(AISDataSort.AIS_SORT_MMSI, "BRAVO ALPHA CHARLIE")]
-    [InlineData(AISDataSort.AIS_SORT_DST, "ALPHA CHARLIE BRAVO")]
-    [InlineData(AISDataSort.AIS_SORT_BRG, "CHARLIE BRAVO ALPHA")]
-    [InlineData(AISDataSort.AIS_SORT_SOG, "ALPHA CHARLIE BRAVO")]
-    [InlineData(AISDataSort.AIS_SORT_COG, "ALPHA CHARLIE BRAVO")]
-    [InlineData(AISDataSort.AIS_SORT_CPA, "CHARLIE ALPHA BRAVO")]
-    [InlineData(AISDataSort.AIS_SORT_TCPA, "ALPHA BRAVO CHARLIE")]
+    [InlineData(AISDataSort.AIS_SORT_NAME, "ALPHA BRAVO CHARLIE DELTA")]
+    [InlineData(AISDataSort.AIS_SORT_MMSI, "BRAVO ALPHA CHARLIE DELTA")]
+    [InlineData(AISDataSort.AIS_SORT_DST, "DELTA ALPHA CHARLIE BRAVO")]
+    [InlineData(AISDataSort.AIS_SORT_BRG, "DELTA CHARLIE BRAVO ALPHA")]
+    [InlineData(AISDataSort.AIS_SORT_SOG, "ALPHA CHARLIE DELTA BRAVO")]
+    [InlineData(AISDataSort.AIS_SORT_COG, "DELTA ALPHA CHARLIE BRAVO")]
+    [InlineData(AISDataSort.AIS_SORT_CPA, "CHARLIE ALPHA BRAVO DELTA")]
+    [InlineData(AISDataSort.AIS_SORT_TCPA, "ALPHA BRAVO CHARLIE DELTA")]
     public void ShipListSortsByTheChosenKey(AISDataSort sortBy, string names)
     {
       ClearShips();
@@ -599,6 +610,7 @@ namespace SharedLocalModules.Tests
       try
       {
         OwnShip(0, 0);
+        ClassBExtended(211000054, At(10, 1), 10, 10, 10, 70, 100, 30, "DELTA");      // moving away: no CPA
         ClassBExtended(211000053, At(30, 5), 210, 9, 210, 70, 100, 30, "CHARLIE");
         ClassBExtended(211000052, At(200, 2), 30, 6, 30, 70, 100, 30, "ALPHA");
         ClassBExtended(211000051, At(100, 8), 300, 20, 300, 70, 100, 30, "BRAVO");

@@ -104,9 +104,18 @@ namespace SharedLocalModules.Tests
         SendUdp("RadarSpokeReceiver", SpokePacket(Spoke(3, 0x4000, 2000, 3, 0, 0)));
         Assert.True(WaitFor(() => ppi.Sweeps.Count == 1));
         Assert.Equal(3, ppi.Sweeps[0][0].Number);
+        // switched on while the network is down (no receiver): taken once it is back
+        Spokes.ProcessSpokes = false;
+        NetworkAvailabilityHandler.Instance.IsNetworkAvailable = false;
+        Spokes.ProcessSpokes = true;
+        NetworkAvailabilityHandler.Instance.IsNetworkAvailable = true;
+        SendUdp("RadarSpokeReceiver", SpokePacket(Spoke(5, 0x4000, 2000, 3, 0, 0)));
+        Assert.True(WaitFor(() => ppi.Sweeps.Count == 2));
+        Assert.Equal(5, ppi.Sweeps[1][0].Number);
       }
       finally
       {
+        NetworkAvailabilityHandler.Instance.IsNetworkAvailable = true;
         Spokes.Detach(ppi);
         Spokes.ProcessSpokes = false;
       }
@@ -561,6 +570,7 @@ namespace SharedLocalModules.Tests
           settings.RangeLocal = 3704;
           settings.EBLVRM2OffsetEnabled = true;
           settings.EBLVRM2OffsetAngleInDeg = 45;
+          settings.TargetExpansion = true;
         }
         var local = new RadarLocalSettingsLoader();
         Assert.Equal("False", local.GetLastSetValue("Rings"));
@@ -576,6 +586,7 @@ namespace SharedLocalModules.Tests
           Assert.True(loaded.EBLVRM2OffsetEnabled);
           Assert.False(loaded.EBLVRM1OffsetEnabled);
           Assert.Equal(45, loaded.EBLVRM2OffsetAngleInDeg);
+          Assert.True(loaded.TargetExpansion);
         }
         using (var defaults = new RadarDefaultSettings())
         {

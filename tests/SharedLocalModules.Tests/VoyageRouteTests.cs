@@ -398,14 +398,15 @@ namespace SharedLocalModules.Tests
         "$GPGGA,120000,3648.000,S,17448.000,E,1,08,0.9,10.0,M,,M,,*00",
         "$GPRMC,120001,A,3649.000,S,17449.000,E,12.0,180.0,010124,2.5,E*00",
         "$GPRMC,120002,A,3650.000,S,17450.000,E,12.0,180.0,010124,,*00",   // no variation: the last is kept
+        "$GPRMC,120003,A,3651.000,S,17451.000,E,12.0,,010124,,*00",        // no course
       });
-      GlobePoint rmc = P(-(36 + 50.0 / 60), 174 + 50.0 / 60);
+      GlobePoint rmc = P(-(36 + 51.0 / 60), 174 + 51.0 / 60);
       Voyage.NMEAFile = file;
       try
       {
         Voyage.PositionGenerator = true;
         Voyage.PlaybackInterval = 50;
-        Wait.Until(() => Voyage.Position.Equals(rmc, 7) && _Events.Grounds.Length == 3, 5000);
+        Wait.Until(() => Voyage.Position.Equals(rmc, 7) && _Events.Grounds.Length == 4, 5000);
         Assert.True(Voyage.Position.Equals(rmc, 7), "position " + Voyage.Position);
         Assert.Equal("2.5°E", Voyage.PosGenMagneticVariation);
         VoyageStatus sent = (VoyageStatus)ModelServerFacade.ExecuteCommand(new GetVoyageStatusCmd());
@@ -420,8 +421,8 @@ namespace SharedLocalModules.Tests
       }
       Assert.True(_Events.Fixes.First().Equals(P(-36.8, 174.8), 7));   // GGA
       Vector[] ground = _Events.Grounds.ToArray();
-      Assert.Equal(new[] { 90.0, 180.0, 180.0 }, ground.Select(v => Math.Round(v.Course.InDeg, 6)));
-      Assert.Equal(new[] { 10.0, 12.0, 12.0 }, ground.Select(v => Math.Round(v.Speed.InKnots, 6)));   // VTG, RMC: knots
+      Assert.Equal(new[] { 90.0, 180.0, 180.0, 0.0 }, ground.Select(v => Math.Round(v.Course.InDeg, 6)));
+      Assert.Equal(new[] { 10.0, 12.0, 12.0, 12.0 }, ground.Select(v => Math.Round(v.Speed.InKnots, 6)));   // VTG, RMC: knots
       Assert.Equal(45, Voyage.Heading.InDeg, 6);                       // HDT
       Assert.Equal(12, Voyage.Water.Speed.InKnots, 6);
       Assert.Equal(HeadingSource.Sensor, Voyage.HeadingSource);
