@@ -219,7 +219,7 @@ namespace SharedLocalModules.Tests
       return AlarmManager.Instance.IsActive(id + mmsi);
     }
 
-    // Job 1: the AIS position and static PGNs of four ships on the bus, own ship heading north at 5 kn.
+    // The AIS position and static PGNs of four ships on the bus, own ship heading north at 5 kn.
     [Fact]
     public void ShipsOnTheBusAreTrackedWithCpaStateAndAlarms()
     {
@@ -294,7 +294,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 2: safety messages 129802 (broadcast) and 129801 (addressed, then retransmitted) on the bus.
+    // Safety messages 129802 (broadcast) and 129801 (addressed, then retransmitted) on the bus.
     [Fact]
     public void SafetyMessagesOnTheBusAreListedAndCleared()
     {
@@ -335,7 +335,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 3: local settings saved on change and read back at Initialize; restore, enable/disable events.
+    // Local settings saved on change and read back at Initialize; restore, enable/disable events.
     [Fact]
     public void SettingsAreSavedReadBackRestoredAndEnableStopsListening()
     {
@@ -377,7 +377,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 4: the simulator feeds a ship of each type around own ship and three safety messages.
+    // The simulator feeds a ship of each type around own ship and three safety messages.
     [Fact]
     public void SimulatorFeedsShipsAndMessagesThroughTheHandler()
     {
@@ -431,7 +431,7 @@ namespace SharedLocalModules.Tests
       return false;
     }
 
-    // Job 5: the "AIS" layer on a canvas of the host, drawn with rings, guard zone and the ships' symbols.
+    // The "AIS" layer on a canvas of the host, drawn with rings, guard zone and the ships' symbols.
     [Fact]
     public void ChartLayerDrawsShipsAndHitTests()
     {

@@ -128,7 +128,7 @@ namespace SharedLocalModules.Tests
       Assert.True(Charts.Initialize());
     }
 
-    // Job 1: the chart database is chosen, the layers listed in ChartOverlaySettings.xml are switched,
+    // The chart database is chosen, the layers listed in ChartOverlaySettings.xml are switched,
     // InitializeSucceeded is raised.
     [Fact]
     public void ChartInitializeChoosesDatabaseSwitchesListedLayersAndRaisesSucceeded()
@@ -163,7 +163,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 1: chart settings per mode seeded from DefaultSettings, loaded through the load chart
+    // Chart settings per mode seeded from DefaultSettings, loaded through the load chart
     // settings command when the model server holds them.
     [Fact]
     public void ChartSettingsPerModeAreSeededFromDefaultsAndLoadedFromTheModelServer()
@@ -204,7 +204,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 1: the dispatcher publishes and saves each change; attached canvases follow; Detach.
+    // The dispatcher publishes and saves each change; attached canvases follow; Detach.
     [Fact]
     public void DispatcherPublishesAndSavesChangesAndAttachedCanvasFollowsUntilDetached()
     {
@@ -255,7 +255,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 1: the unshared settings are published locally, saved to ChartSettings.xml and loaded from
+    // The unshared settings are published locally, saved to ChartSettings.xml and loaded from
     // it when a canvas is attached.
     [Fact]
     public void UnsharedSettingsArePublishedLocallySavedToFileAndLoadedOnAttach()
@@ -297,7 +297,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 1: master unavailable clears the attached canvases; master available refreshes the caches.
+    // Master unavailable clears the attached canvases; master available refreshes the caches.
     [Fact]
     public void MasterUnavailableClearsCanvasesAndMasterAvailableRefreshesCaches()
     {
@@ -322,7 +322,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 1: 3D view settings from 3DSettings.xml, Get3DView, factory defaults.
+    // 3D view settings from 3DSettings.xml, Get3DView, factory defaults.
     [Fact]
     public void Chart3DLoadsSettingsFileBuildsViewAndRestoresFactoryDefaults()
     {
@@ -355,7 +355,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 1: a chart centre comes back from 3DSettings.xml and from the settings saved per mode.
+    // A chart centre comes back from 3DSettings.xml and from the settings saved per mode.
     [Fact]
     public void ChartCentreIsKeptThroughSaveAndLoad()
     {
@@ -387,7 +387,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 2: Tides.bin (written here: it is chart data) is loaded on the tides thread; Find returns
+    // Tides.bin (written here: it is chart data) is loaded on the tides thread; Find returns
     // the station near a point; DeleteTidesFile removes the file.
     [Fact]
     public void TidesLoadsTideFileFindsNearStationAndDeletesFile()
@@ -437,7 +437,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 3: the vessel length follows the setup event; the picture size is a saved setting.
+    // The vessel length follows the setup event; the picture size is a saved setting.
     [Fact]
     public void VesselSpecFollowsLengthEventAndKeepsPictureSize()
     {
@@ -462,7 +462,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 3: the five settings events set the navigation settings; guard zone changes are published.
+    // The five settings events set the navigation settings; guard zone changes are published.
     [Fact]
     public void NavSettingsFollowTheFiveSettingsEventsAndPublishGuardZoneChanges()
     {
@@ -495,7 +495,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 3: mode changes publish UIModeChangedEventArgs.
+    // Mode changes publish UIModeChangedEventArgs.
     [Fact]
     public void UIModeChangesArePublished()
     {
@@ -519,7 +519,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // Job 3: device names and order per device, saved to UserNamedDevices.xml, loaded at Initialize.
+    // Device names and order per device, saved to UserNamedDevices.xml, loaded at Initialize.
     [Fact]
     public void UserNamedDevicesAreSavedAndLoadedAtInitialize()
     {
@@ -562,7 +562,7 @@ namespace SharedLocalModules.Tests
       [Setting] public Distance Distance { get; set; }
     }
 
-    // Job 3 (issue 2): Angle, Speed, Duration and Distance settings are saved as text and read back.
+    // Angle, Speed, Duration and Distance settings are saved as text and read back.
     [Fact]
     public void SettingsPanelConversionsSaveAndReadBackQuantities()
     {
@@ -585,7 +585,7 @@ namespace SharedLocalModules.Tests
       Assert.Equal(meters, read.Distance.InMeters, 9);
     }
 
-    // Job 4: RaiseAlarm/ClearAlarm send the alarm commands to the model server.
+    // RaiseAlarm/ClearAlarm send the alarm commands to the model server.
     [Fact]
     public void RaiseAndClearAlarmGoThroughTheModelServer()
     {

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace SharedLocalModules.Tests
 {
-  /// <summary>Waypoints and marks, tracks, selection, anchor and the edit lease (issue 10, jobs 3-5).</summary>
+  /// <summary>Waypoints and marks, tracks, selection, anchor and the edit lease.</summary>
   [Collection("Host")]
   public class MarksTracksTests : IDisposable
   {
@@ -102,18 +102,18 @@ namespace SharedLocalModules.Tests
       return id;
     }
 
-    // ---- Job 3: waypoints and marks ----
+    // ---- waypoints and marks ----
 
     [Fact]
     public void MarkCreatedEditedAndDeletedThroughModelServer()
     {
       GlobePoint pos = At(500, 500);
-      Guid id = NewMark(pos, "Marks job 3");
+      Guid id = NewMark(pos, "Harbour mark");
 
       UserObject uo = Marks.UserObject(id);
       Assert.NotNull(uo);
-      Assert.Equal("Marks job 3", uo.Name);
-      Assert.Equal("notes of Marks job 3", uo.Notes);
+      Assert.Equal("Harbour mark", uo.Name);
+      Assert.Equal("notes of Harbour mark", uo.Notes);
       Assert.Equal("Waypoint", uo.ImageID);
       Assert.True(uo.Display);
       Assert.Equal(new[] { LocalUserObjectEventTypeEnum.Add }, _Rec.MarkEvents(id));
@@ -268,7 +268,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // ---- Job 4: tracks ----
+    // ---- tracks ----
 
     [Fact]
     public void RecordedPointsExtendTheLiveTrack()
@@ -368,7 +368,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // ---- Job 5: selection, anchor and edit lease ----
+    // ---- selection, anchor and edit lease ----
 
     [Fact]
     public void AnchorWatchFollowsTheVesselAroundTheAnchorZone()

@@ -21,7 +21,7 @@ using Xunit;
 
 namespace SharedLocalModules.Tests
 {
-  /// <summary>Radar video, scanner state and control, radar settings (issue 7).</summary>
+  /// <summary>Radar video, scanner state and control, radar settings.</summary>
   [Collection("Host")]
   public class RadarTests
   {

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace SharedLocalModules.Tests
 {
-  /// <summary>Sounder pings, state, control and watchdog (issue 9).</summary>
+  /// <summary>Sounder pings, state, control and watchdog.</summary>
   [Collection("Host")]
   public class SounderTests
   {

@@ -101,7 +101,7 @@ namespace SharedLocalModules.Tests
       return Enumerable.Range(0, r.Count).Select(i => r.Point(i).Position).ToArray();
     }
 
-    // ---- Job 1: own ship and voyage ----
+    // ---- own ship and voyage ----
 
     [Fact]
     public void OwnShipEvents_SetPositionVectorsAndTheirReliability()
@@ -428,7 +428,7 @@ namespace SharedLocalModules.Tests
       Assert.Equal(HeadingSource.Sensor, Voyage.HeadingSource);
     }
 
-    // ---- Job 2: routes ----
+    // ---- routes ----
 
     [Fact]
     public void Route_IsCreatedEditedAndSaved()

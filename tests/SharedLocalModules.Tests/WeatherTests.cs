@@ -15,7 +15,7 @@ using Xunit;
 
 namespace SharedLocalModules.Tests
 {
-  /// <summary>Weather: the product feed, the overlays, the queries and the settings (issue 6). Each test makes its own
+  /// <summary>Weather: the product feed, the overlays, the queries and the settings. Each test makes its own
   /// products in the receiver's folder, each in its own area (a product of the same kind and coverage replaces the older one).</summary>
   [Collection("Host")]
   public class WeatherTests : IDisposable
@@ -174,7 +174,7 @@ namespace SharedLocalModules.Tests
 
     static GlobePoint At(double lat, double lon) => new GlobePoint(Angle.Deg(lat), Angle.Deg(lon));
 
-    // ---- job 1: the feed ----
+    // ---- the feed ----
 
     [Fact]
     public void FeedHandsEachProductToEveryObserver()
@@ -274,7 +274,7 @@ namespace SharedLocalModules.Tests
       Assert.True(Weather.IsOnline);
     }
 
-    // ---- job 2: the overlays ----
+    // ---- the overlays ----
 
     [Fact]
     public void OverlaysDrawTheirProductsAndLegends()
@@ -396,7 +396,7 @@ namespace SharedLocalModules.Tests
       }
     }
 
-    // ---- job 3: queries and settings ----
+    // ---- queries and settings ----
 
     [Fact]
     public void CursorInfoFiltersTellWhatIsAtAPoint()
