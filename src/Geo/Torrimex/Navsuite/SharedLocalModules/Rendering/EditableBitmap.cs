@@ -2,73 +2,138 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Runtime.InteropServices;
 
 namespace Torrimex.Navsuite.SharedLocalModules
 {
     /// <summary>
-    /// Defines an interface to a bitmap that can be edited. Along with a few fundamental 
-    /// draw operations, methods are provided that give ready to import pixel data.
-    /// This interface reflects the Bitmap and BitmapView classes.
+    /// A 32 bit ARGB bitmap whose pixels live in a pinned byte array, so that they can be edited directly.
+    /// A view (see CreateView) shares the pixels of its owner: drawing to the view draws to the owner.
     /// </summary>
-    public interface IEditableBitmap
+    public class EditableBitmap : IEditableBitmap, IDisposable
     {
-        /// <summary>
-        /// Concrete data type of the actual editable bitmap.
-        /// </summary>
-        Bitmap Bitmap { get; set; }
+        private const int PixelSize = 4;
+
+        private EditableBitmap _Owner;
+        private byte[] _Bits;
+        private GCHandle _Handle;
+        private int _Offset;
+        private int _Stride;
+        private Bitmap _Bitmap;
+
+        public EditableBitmap(int width, int height)
+        {
+            _Owner = this;
+            _Stride = width * PixelSize;
+            _Bits = new byte[_Stride * height];
+            _Handle = GCHandle.Alloc(_Bits, GCHandleType.Pinned);
+            _Bitmap = new Bitmap(width, height, _Stride, PixelFormat.Format32bppArgb, _Handle.AddrOfPinnedObject());
+        }
+
+        public EditableBitmap(Bitmap source)
+            : this(source.Width, source.Height)
+        {
+            Bitmap = source;
+        }
+
+        private EditableBitmap(EditableBitmap owner, int offset, int width, int height)
+        {
+            _Owner = owner;
+            _Bits = owner._Bits;
+            _Stride = owner._Stride;
+            _Offset = offset;
+            _Bitmap = new Bitmap(width, height, _Stride, PixelFormat.Format32bppArgb, owner.BitPtr + offset);
+        }
 
         /// <summary>
-        /// The pointer to the actual bitmap data (often used by external programs like LITE)
-        /// and also using unsafe.
+        /// Gets the bitmap; setting copies the given bitmap's pixels into this one (clipped to its size).
         /// </summary>
-        IntPtr BitPtr { get; }
+        public Bitmap Bitmap
+        {
+            get { return _Bitmap; }
+            set
+            {
+                if (value == null || value == _Bitmap) return;
+                using (Graphics g = Graphics.FromImage(_Bitmap))
+                {
+                    g.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceCopy;
+                    g.DrawImage(value, new Rectangle(0, 0, value.Width, value.Height));
+                }
+            }
+        }
 
-        byte[] Bits { get; }
+        public IntPtr BitPtr
+        {
+            get { return _Owner._Handle.AddrOfPinnedObject() + _Offset; }
+        }
+
+        public byte[] Bits
+        {
+            get { return _Bits; }
+        }
+
+        public int Stride
+        {
+            get { return _Stride; }
+        }
+
+        public int PixelFormatSize
+        {
+            get { return PixelSize; }
+        }
+
+        public EditableBitmap Owner
+        {
+            get { return _Owner; }
+        }
+
+        public Bitmap Clone()
+        {
+            return _Bitmap.Clone(new Rectangle(0, 0, _Bitmap.Width, _Bitmap.Height), PixelFormat.Format32bppArgb);
+        }
+
+        public EditableBitmap CreateView(Rectangle viewArea)
+        {
+            viewArea.Intersect(new Rectangle(0, 0, _Bitmap.Width, _Bitmap.Height));
+            if (viewArea.Width <= 0 || viewArea.Height <= 0) return null;
+            return new EditableBitmap(_Owner, _Offset + viewArea.Y * _Stride + viewArea.X * PixelSize, viewArea.Width, viewArea.Height);
+        }
 
         /// <summary>
-        /// The line stride of the bitmap (often used inside loops that draw to pixel data directly).
+        /// Copies the intersection area of img to this bitmap, its top left corner going to target's.
+        /// The colours are ARGB values; a colour that is a key of colors is written as its value.
         /// </summary>
-        int Stride { get; }
+        public void FillArea(Bitmap img, Rectangle target, Rectangle intersection, ref Hashtable colors)
+        {
+            Rectangle area = Rectangle.Intersect(intersection, new Rectangle(0, 0, img.Width, img.Height));
+            int width = Math.Min(area.Width, _Bitmap.Width - target.X);
+            int height = Math.Min(area.Height, _Bitmap.Height - target.Y);
+            if (width <= 0 || height <= 0 || target.X < 0 || target.Y < 0) return;
 
-        /// <summary>
-        /// Returns the size of the pixel format (in bytes) of the underlying bitmap, for example
-        /// RGB32 would produce a pixel format size of 4 bytes (RGB32 = 32 bits each uses 1 byte of memory).
-        /// </summary>
-        int PixelFormatSize { get; }
+            BitmapData data = img.LockBits(new Rectangle(area.X, area.Y, width, height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            try
+            {
+                int[] row = new int[width];
+                for (int y = 0; y < height; y++)
+                {
+                    Marshal.Copy(data.Scan0 + y * data.Stride, row, 0, width);
+                    for (int x = 0; x < width; x++)
+                    {
+                        if (colors != null && colors.ContainsKey(row[x])) row[x] = (int)colors[row[x]];
+                    }
+                    Marshal.Copy(row, 0, BitPtr + (target.Y + y) * _Stride + target.X * PixelSize, width);
+                }
+            }
+            finally
+            {
+                img.UnlockBits(data);
+            }
+        }
 
-        /// <summary>
-        /// Provides access to original edit bitmap in the case of a view - returns this if
-        /// not a view.
-        /// </summary>
-        EditableBitmap Owner { get; }
-
-        /// <summary>
-        /// Clones this instance of EditableBitmap.
-        /// </summary>
-        /// <returns>
-        /// Returns the new clone of this EditableBitmap object.
-        /// </returns>
-        Bitmap Clone();
-
-        /// <summary>
-        /// Creates a bitmap view, which provides a view into this instance of an EditableBitmap. If
-        /// the BitmapView (or new BitmapView derived object) modifies the view the pixels are changed in the 
-        /// original bitmap.
-        /// </summary>
-        /// <param name="viewArea">The viewport (clipping region).</param>
-        /// <returns>Bitmap view.</returns>
-        EditableBitmap CreateView(Rectangle viewArea);
-
-        /// <summary>
-        /// Draws the image into this instance of an EditableBitmap at the intersection area.
-        /// The intersection area describes the rectangle we are copying from 
-        /// (which has the true global coordiantes) and the target position is the top left corner
-        /// of the area we want to copy the pixel data to.
-        /// </summary>
-        /// <param name="img">The image we want to copy in from.</param>
-        /// <param name="target">The is the target (this rect describes the position of the bitmap relative to this bitmap instance).</param>
-        /// <param name="intersection">The area we want to copy from, this area is relative to the img rect).</param>
-        /// <param name="colors">Colours cannot appear in the bitmap, they are changed to the alternatives in this hashtable.</param>
-        void FillArea(Bitmap img, Rectangle target, Rectangle intersection, ref Hashtable colors);
+        public void Dispose()
+        {
+            _Bitmap.Dispose();
+            if (_Owner == this && _Handle.IsAllocated) _Handle.Free();
+        }
     }
 }
