@@ -20,14 +20,12 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
 
         protected Vector GetGroundVector(ushort cog, ushort sog)
         {
-            Vector groundVector = new Vector(Angle.Rad(cog * AISCommon.PrescaleCOG), Speed.MetersPerSecond(sog * AISCommon.PrescaleSOG));
-            return groundVector;
+            return new Vector(Angle.Rad(cog * AISCommon.PrescaleCOG), Speed.MetersPerSecond(sog * AISCommon.PrescaleSOG));
         }
 
         protected Angle GetTrueHeading(ushort trueHeading)
         {
-            Angle heading = Angle.Rad(trueHeading * AISCommon.PrescaleTrueHeading);
-            return heading;
+            return Angle.Rad(trueHeading * AISCommon.PrescaleTrueHeading);
         }
 
         protected DateTime GetETA(AISClassAStaticAndVoyageRelatedData item)

@@ -295,14 +295,14 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
 
             IGlobeCalc calc = GlobeCalc.Instance(EllipsoidExtension.Default);
 
-            GlobePoint westPosition = calc.Travel(ownShipPos, Angle.Deg(90), dist);
+            GlobePoint eastPosition = calc.Travel(ownShipPos, Angle.Deg(90), dist);
 
             g.Brush = null;
             g.Pen = Torrimex.Navsuite.SharedUI.AISResources.Instance(0).GetSharedPen(AISColorEnum.DarkOlive);
             g.DrawCircle(ownShipPos, dist);
 
             g.Brush = Torrimex.Navsuite.SharedUI.AISResources.Instance(0).GetSharedBrush(AISColorEnum.DarkOlive);
-            g.DrawText(westPosition, _Info, -1, 0);
+            g.DrawText(eastPosition, _Info, -1, 0);
         }
     }
 

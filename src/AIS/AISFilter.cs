@@ -106,29 +106,29 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
 
         protected override bool DoFilter(AISRemoteShipInfo item)
         {
-            AISHandler gui = SharedModuleManager.AISHandler;
+            AISHandler handler = SharedModuleManager.AISHandler;
             switch (item.ShipType)
             {
                 case AISShipType.Cargo:
-                    if (gui.FilterCargo) return true;
+                    if (handler.FilterCargo) return true;
                     break;
 
                 case AISShipType.Hi_Speed:
-                    if (gui.FilterHiSpeed) return true;
+                    if (handler.FilterHiSpeed) return true;
                     break;
 
                 case AISShipType.Passenger:
-                    if (gui.FilterPassenger) return true;
+                    if (handler.FilterPassenger) return true;
                     break;
                 case AISShipType.Tanker:
-                    if (gui.FilterTanker) return true;
+                    if (handler.FilterTanker) return true;
                     break;
                 case AISShipType.Tug:
-                    if (gui.FilterTug) return true;
+                    if (handler.FilterTug) return true;
                     break;
 
                 default:
-                    if (gui.FilterOther) return true;
+                    if (handler.FilterOther) return true;
                     break;
             }
             return false;
@@ -150,9 +150,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
             Torrimex.Navsuite.Geo.Distance dist = globeCalc.Length(item.Position.Value, SharedModuleManager.VoyageHandler.Position);
             double filterDistMax = SharedModuleManager.AISHandler.FilterDistanceMax;
 
-            bool result = filterDistMax == 0 || dist.InMeters < filterDistMax;
-
-            return result;
+            return filterDistMax == 0 || dist.InMeters < filterDistMax;
 
         }
     }
@@ -167,8 +165,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
         {
             if (!item.GroundVector.HasValue) return false;
 
-            bool result = item.GroundVector.Value.Speed.InMetersPerSecond >= SharedModuleManager.AISHandler.FilterSpeedMin;
-            return result;
+            return item.GroundVector.Value.Speed.InMetersPerSecond >= SharedModuleManager.AISHandler.FilterSpeedMin;
         }
     }
 

@@ -651,11 +651,11 @@ namespace Torrimex.Navsuite.SharedLocalModules.AIS
                     return 0;
                 if (x != null && other != null && x.GroundVector.HasValue && other.GroundVector.HasValue)
                 {
-                    double groundSpeed = x.GroundVector.Value.Course.InDeg;
-                    double otherGroundSpeed = other.GroundVector.Value.Course.InDeg;
-                    if (groundSpeed < otherGroundSpeed)
+                    double groundCourse = x.GroundVector.Value.Course.InDeg;
+                    double otherGroundCourse = other.GroundVector.Value.Course.InDeg;
+                    if (groundCourse < otherGroundCourse)
                         return -1;
-                    else if (groundSpeed == otherGroundSpeed)
+                    else if (groundCourse == otherGroundCourse)
                         return 0;
                     else
                         return 1;
