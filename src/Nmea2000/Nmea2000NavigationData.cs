@@ -166,8 +166,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.Nmea2000
                     break;
                 case Common.BearingMode.Perpendicular:
                     {
-                        byte ap_dest_bear = SimNetDllImport.ubGetForegStatusVar(SimNetVariables.varManAutopilotStatus.Number);  // i.e. AutopilotActive
-                        navModeMag = (ap_dest_bear & 0x20) != 0;  // and MagneticFlagged
+                        byte autopilotStatus = SimNetDllImport.ubGetForegStatusVar(SimNetVariables.varManAutopilotStatus.Number);  // i.e. AutopilotActive
+                        navModeMag = (autopilotStatus & (byte)SimNetDllImportWrapper.SimnetVar.SOURCE_Magnetic) != 0;  // and MagneticFlagged
                         break;
                     }
                 default:

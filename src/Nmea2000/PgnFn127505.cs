@@ -47,62 +47,62 @@ namespace Torrimex.Navsuite.SharedLocalModules.Nmea2000
             byte instance = data.Instance;
             string channelID;
             bool valid = false;
-            SimVarNumMultyInstance list = null;
+            SimVarNumMultyInstance simVarNum = null;
             switch (data.FluidType)
             {
                 case FluidTypeEnum.Fuel:
                     channelID = SimNetVariables.GetTankFuelLevelChannelID(instance, true);
-                    list = SimNetVariables.TankFuelLevelVarNums.ContainsKey(channelID) ? SimNetVariables.TankFuelLevelVarNums[channelID] : null;
+                    simVarNum = SimNetVariables.TankFuelLevelVarNums.ContainsKey(channelID) ? SimNetVariables.TankFuelLevelVarNums[channelID] : null;
                     valid = true;
                     break;
 
                 case FluidTypeEnum.Oil:
                     channelID = SimNetVariables.GetTankOilLevelChannelID(instance, true);
-                    list = SimNetVariables.TankOilLevelVarNums.ContainsKey(channelID) ? SimNetVariables.TankOilLevelVarNums[channelID] : null;
+                    simVarNum = SimNetVariables.TankOilLevelVarNums.ContainsKey(channelID) ? SimNetVariables.TankOilLevelVarNums[channelID] : null;
                     valid = true;
                     break;
 
                 case FluidTypeEnum.FreshWater:
                     channelID = SimNetVariables.GetTankFreshWaterLevelChannelID(instance, true);
-                    list = SimNetVariables.TankFreshWaterLevelVarNums.ContainsKey(channelID) ? SimNetVariables.TankFreshWaterLevelVarNums[channelID] : null;
+                    simVarNum = SimNetVariables.TankFreshWaterLevelVarNums.ContainsKey(channelID) ? SimNetVariables.TankFreshWaterLevelVarNums[channelID] : null;
                     valid = true;
                     break;
 
                 case FluidTypeEnum.WasteWater:
                     channelID = SimNetVariables.GetTankWasteWaterLevelChannelID(instance, true);
-                    list = SimNetVariables.TankWasteWaterLevelVarNums.ContainsKey(channelID) ? SimNetVariables.TankWasteWaterLevelVarNums[channelID] : null;
+                    simVarNum = SimNetVariables.TankWasteWaterLevelVarNums.ContainsKey(channelID) ? SimNetVariables.TankWasteWaterLevelVarNums[channelID] : null;
                     valid = true;
                     break;
 
                 case FluidTypeEnum.Sewage:
                     channelID = SimNetVariables.GetTankSewageLevelChannelID(instance, true);
-                    list = SimNetVariables.TankSewageLevelVarNums.ContainsKey(channelID) ? SimNetVariables.TankSewageLevelVarNums[channelID] : null;
+                    simVarNum = SimNetVariables.TankSewageLevelVarNums.ContainsKey(channelID) ? SimNetVariables.TankSewageLevelVarNums[channelID] : null;
                     valid = true;
                     break;
             }
 
             if (valid)
             {
-                if (list != null)
+                if (simVarNum != null)
                 {
-                    list.SetScaledVal((int) data.FluidLevel);
-                    if (Math.Abs(list.Value) > 124.0)
+                    simVarNum.SetScaledVal((int) data.FluidLevel);
+                    if (Math.Abs(simVarNum.Value) > 124.0)
                     {
-                        list.Valid = false;
+                        simVarNum.Valid = false;
                     }
                     else
                     {
-                        list.Valid = true;
-                        Touch(list);
+                        simVarNum.Valid = true;
+                        Touch(simVarNum);
                     }
                 }
                 channelID = SimNetVariables.GetTankCapacityChannelID(instance, true);
-                list = SimNetVariables.TankCapacityVarNums.ContainsKey(channelID) ? SimNetVariables.TankCapacityVarNums[channelID] : null;
-                if (list != null)
+                simVarNum = SimNetVariables.TankCapacityVarNums.ContainsKey(channelID) ? SimNetVariables.TankCapacityVarNums[channelID] : null;
+                if (simVarNum != null)
                 {
-                    list.SetScaledVal(data.TankCapacity);
-                    list.Valid = true;
-                    Touch(list);
+                    simVarNum.SetScaledVal(data.TankCapacity);
+                    simVarNum.Valid = true;
+                    Touch(simVarNum);
                 }
             }
         }

@@ -22,7 +22,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Nmea2000
 		/// </summary>
 		public PgnFn127508()
 		{
-			_Pgn = (uint)127508;
+			_Pgn = 127508;
 			_Override = false;
 			_UpdatePeriod = 15;
 			_IsFastPacket = false;

@@ -27,8 +27,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.Nmea2000
             data.AISMessageId = (byte)(dataField[0] & 0x3F);
             data.AISRepeatIndicator = (AISRepeatIndicator)(byte)(dataField[0] >> 6);
             data.UserID = (uint)(dataField[1] | dataField[2] << 8 | dataField[3] << 16 | dataField[4] << 24);
-            data.Longitude = (int)(dataField[5] | dataField[6] << 8 | dataField[7] << 16 | dataField[8] << 24);
-            data.Latitude = (int)(dataField[9] | dataField[10] << 8 | dataField[11] << 16 | dataField[12] << 24);
+            data.Longitude = dataField[5] | dataField[6] << 8 | dataField[7] << 16 | dataField[8] << 24;
+            data.Latitude = dataField[9] | dataField[10] << 8 | dataField[11] << 16 | dataField[12] << 24;
             data.AISPositionAccuracy = (AISPositionAccuracy)(byte)(dataField[13] & 0x1);
             data.AISRaimFlag = (AISRaimFlag)(byte)((dataField[13] >> 1) & 0x1);
             data.Timestamp = (byte)(dataField[13] >> 2);

@@ -45,8 +45,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Nmea2000
 
         private byte Get130842Index(NmeaMessage nmeaMessage)
         {
-            byte subType = nmeaMessage.data[2];
-            return subType;
+            return nmeaMessage.data[2];
         }
 
         private void DecodeAISMessage24A(NmeaMessage nmeaMessage)

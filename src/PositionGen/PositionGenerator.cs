@@ -85,8 +85,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.PositionGen
 		{
 			get
 			{
-				string s = _MagVar.ToString("0.0°", LT.NumberFmt) + (_MagVar < 0 ? 'W' : 'E');
-				return s;
+				return _MagVar.ToString("0.0°", LT.NumberFmt) + (_MagVar < 0 ? 'W' : 'E');
 			}
 		}
 

@@ -80,14 +80,12 @@ namespace Torrimex.Navsuite.SharedLocalModules.SpokeGen
     bool _HeadingInSpokes;
 		private void Elapsed(object sender, ElapsedEventArgs e)
 		{
-			byte[] p = CreateTestPacket();
-			SharedModuleManager.RadarSpokeHandler.Enqueue(null,p);
+			SharedModuleManager.RadarSpokeHandler.Enqueue(null,CreateTestPacket());
 		}
     
 		private byte[] CreateTestPacket()
 		{
-			int p = 8 + _SpokesPerPacket * 536;
-			byte[] packet = new byte[p];
+			byte[] packet = new byte[8 + _SpokesPerPacket * 536];
 			packet[5] = (byte)this._SpokesPerPacket;
 			int offset = 8;
 			Random r = new Random();

@@ -264,7 +264,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Sounder.SounderNetwork
     {
         byte[] buffer = new byte[8];
 
-        Buffer.BlockCopy(BitConverter.GetBytes((int)1), 0, buffer, 0, 4);
+        Buffer.BlockCopy(BitConverter.GetBytes(1), 0, buffer, 0, 4);
         Buffer.BlockCopy(BitConverter.GetBytes(DephInCm), 0, buffer, 4, 4);
 
         SendCommand(0xC130, buffer);
@@ -380,8 +380,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Sounder.SounderNetwork
     {
         byte[] buffer = new byte[8];
 
-        int j = 1;
-        Buffer.BlockCopy(BitConverter.GetBytes(j), 0, buffer, 0, 4);
+        Buffer.BlockCopy(BitConverter.GetBytes(1), 0, buffer, 0, 4);
         Buffer.BlockCopy(BitConverter.GetBytes(DepthInCm), 0, buffer, 4, 4);
 
         SendCommand(0xC130, buffer);
@@ -391,8 +390,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Sounder.SounderNetwork
     {
         byte[] buffer = new byte[8];
 
-        int j = 0;
-        Buffer.BlockCopy(BitConverter.GetBytes(j), 0, buffer, 0, 4);
+        Buffer.BlockCopy(BitConverter.GetBytes(0), 0, buffer, 0, 4);
         Buffer.BlockCopy(BitConverter.GetBytes(Value), 0, buffer, 4, 4);
 
         SendCommand(0xC140, buffer);
@@ -402,8 +400,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Sounder.SounderNetwork
     {
         byte[] buffer = new byte[8];
 
-        int j = 1;
-        Buffer.BlockCopy(BitConverter.GetBytes(j), 0, buffer, 0, 4);
+        Buffer.BlockCopy(BitConverter.GetBytes(1), 0, buffer, 0, 4);
         Buffer.BlockCopy(BitConverter.GetBytes(Value), 0, buffer, 4, 4);
 
         SendCommand(0xC140, buffer);
@@ -413,8 +410,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Sounder.SounderNetwork
     {
         byte[] buffer = new byte[8];
 
-        int j = 2;
-        Buffer.BlockCopy(BitConverter.GetBytes(j), 0, buffer, 0, 4);
+        Buffer.BlockCopy(BitConverter.GetBytes(2), 0, buffer, 0, 4);
         Buffer.BlockCopy(BitConverter.GetBytes(Value), 0, buffer, 4, 4);
 
         SendCommand(0xC140, buffer);
@@ -424,8 +420,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Sounder.SounderNetwork
     {
         byte[] buffer = new byte[8];
 
-        int j = 3;
-        Buffer.BlockCopy(BitConverter.GetBytes(j), 0, buffer, 0, 4);
+        Buffer.BlockCopy(BitConverter.GetBytes(3), 0, buffer, 0, 4);
         Buffer.BlockCopy(BitConverter.GetBytes(Value), 0, buffer, 4, 4);
 
         SendCommand(0xC140, buffer);
@@ -435,8 +430,7 @@ namespace Torrimex.Navsuite.SharedLocalModules.Sounder.SounderNetwork
     {
         byte[] buffer = new byte[8];
 
-        int j = 4;
-        Buffer.BlockCopy(BitConverter.GetBytes(j), 0, buffer, 0, 4);
+        Buffer.BlockCopy(BitConverter.GetBytes(4), 0, buffer, 0, 4);
         Buffer.BlockCopy(BitConverter.GetBytes(ValueInDegBy10), 0, buffer, 4, 4);
 
         SendCommand(0xC140, buffer);
