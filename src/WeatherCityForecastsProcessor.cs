@@ -69,16 +69,16 @@ namespace Torrimex.Navsuite.SharedLocalModules
             return _CurrentPalette;
         }
 
-        Point[] _l = {new Point(  -1, -18 ),
-                      new Point(   1, -18 ),
-                      new Point(  10,  -1 ),
-                      new Point(  10,   1 ),
-                      new Point(   1,   1 ),
-                      new Point(   1, 16  ),
-                      new Point(   4, 18  ),
-                      new Point(  -4, 18  ),
-                      new Point(  -1, 16  ),
-                      new Point(  -1, -18 )};
+        Point[] _Symbol = {new Point(  -1, -18 ),
+                           new Point(   1, -18 ),
+                           new Point(  10,  -1 ),
+                           new Point(  10,   1 ),
+                           new Point(   1,   1 ),
+                           new Point(   1, 16  ),
+                           new Point(   4, 18  ),
+                           new Point(  -4, 18  ),
+                           new Point(  -1, 16  ),
+                           new Point(  -1, -18 )};
         
         /// <summary>
         /// Weather city forecasts class
@@ -110,7 +110,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 return;
 
             IGlobeContext g = _Canvas.GetContext();
-            IGraphicsSettings idx = g.Save();
+            IGraphicsSettings saveState = g.Save();
 
             try
             {
@@ -122,15 +122,15 @@ namespace Torrimex.Navsuite.SharedLocalModules
 
                 using (Matrix matrix = new Matrix())
                 {
-                    using (GraphicsPath _p = new GraphicsPath())
+                    using (GraphicsPath path = new GraphicsPath())
                     {
                         matrix.Translate(pCenter.X, pCenter.Y);
                         matrix.Scale(0.5f, 0.5f);
 
-                        _p.AddPolygon(_l);
-                        _p.Transform(matrix);
+                        path.AddPolygon(_Symbol);
+                        path.Transform(matrix);
 
-                        graphics.DrawPath(g.Pen, _p);
+                        graphics.DrawPath(g.Pen, path);
                     }
                 }
             }
@@ -140,7 +140,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
             }
             finally
             {
-                g.Restore(idx);
+                g.Restore(saveState);
             }
 
         }

@@ -183,9 +183,9 @@ namespace Torrimex.Navsuite.SharedLocalModules
 
                                     int direction, intensity;
                                     Color pixelColor;
-                                    int step = 23;
+                                    int penIndex = 23;
                                     IGlobeContext g = this._Canvas.GetContext();
-                                    ApplyOpacityToDrawing(step, g);
+                                    ApplyOpacityToDrawing(penIndex, g);
                                     
                                     int gap = 20;
                                     int quarter = img.Width ;
@@ -365,8 +365,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
     {
         protected override string GetPaletteDisplayedRange()
         {
-            string labels = "front,,,,,isobar,lp, hp";
-            return labels;
+            return "front,,,,,isobar,lp, hp";
         }
 
         private void CreatePalette()

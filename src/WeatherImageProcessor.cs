@@ -697,7 +697,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
         protected virtual void ProcessStormAttrDataOnGui(NavHdr hdr)
         { }
 
-        private delegate void ProcessWeatherDataDelegate(NavHdr pid);
+        private delegate void ProcessWeatherDataDelegate(NavHdr hdr);
         protected void ProcessDataOnGui(NavHdr hdr)
         {
             try

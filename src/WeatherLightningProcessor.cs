@@ -85,19 +85,19 @@ namespace Torrimex.Navsuite.SharedLocalModules
         /// <param name="graphics">grapics container</param>
         private void DrawLightningData(NavLightning item, Graphics graphics)
         {
-            Point[] l2 = {new Point(  6,  0 ),
-                          new Point( -6, 20 ),
-                          new Point(  4,  1 ),
-                          new Point( -6,  0 ),
-                          new Point(  6,-20 ),
-                          new Point( -4, -1 ),
-                          new Point(  6,  0 )};
+            Point[] symbol = {new Point(  6,  0 ),
+                              new Point( -6, 20 ),
+                              new Point(  4,  1 ),
+                              new Point( -6,  0 ),
+                              new Point(  6,-20 ),
+                              new Point( -4, -1 ),
+                              new Point(  6,  0 )};
 
             if (item == null) 
                 return;
             
             IGlobeContext g = _Canvas.GetContext();
-            IGraphicsSettings idx = g.Save();
+            IGraphicsSettings saveState = g.Save();
 
             try
             {
@@ -118,16 +118,16 @@ namespace Torrimex.Navsuite.SharedLocalModules
 
                     using (Matrix matrix = new Matrix())
                     {
-                        using (GraphicsPath _p = new GraphicsPath())
+                        using (GraphicsPath path = new GraphicsPath())
                         {
                             matrix.Translate(pCenter.X, pCenter.Y);
                             matrix.Scale(0.5f, 0.5f);
 
-                            _p.AddPolygon(l2);
-                            _p.Transform(matrix);
+                            path.AddPolygon(symbol);
+                            path.Transform(matrix);
 
-                            graphics.DrawPath(g.Pen, _p);
-                            graphics.FillPath(g.Brush, _p);
+                            graphics.DrawPath(g.Pen, path);
+                            graphics.FillPath(g.Brush, path);
                         }
                     }
                 }
@@ -138,7 +138,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
             }
             finally
             {
-                g.Restore(idx);
+                g.Restore(saveState);
             }
         }
 

@@ -215,7 +215,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
         protected override void DrawOverlayReceivedData(Graphics graphics)
         {
             IGlobeContext g = _Canvas.GetContext();
-            IGraphicsSettings idx = g.Save();
+            IGraphicsSettings saveState = g.Save();
             try
             {
                 graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
@@ -269,7 +269,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
             }
             finally
             {
-                g.Restore(idx);
+                g.Restore(saveState);
             }
         }
     }

@@ -468,7 +468,7 @@ namespace NavSdk
 
 			IpAddr = "203.0.113.51";
 			IpPort = 9000;
-			FilesMask = (NavFiles)NavFiles.NAV_ALL_FILES_MASK;
+			FilesMask = NavFiles.NAV_ALL_FILES_MASK;
 			ProductsMask = "RAD SSTP WHE0 WIN0 STA FOR ETP";
 			numMaps = 0;
 			debugLog = "demoXP.log";

@@ -95,8 +95,7 @@ namespace NavSdk
         public static string WxFilename(int idx)
             {
             IntPtr p = NavCall.NavWxFilename( idx );
-            string s = Marshal.PtrToStringAnsi( p );
-            return s;
+            return Marshal.PtrToStringAnsi( p );
             }
 
         public static NavFiles WxFilesCreated(int idx)
@@ -167,8 +166,7 @@ namespace NavSdk
         public static string WxProductDescription(NavPID pid)
             {
             IntPtr p = NavCall.NavWxProductDescription( (int)pid );
-            string s = Marshal.PtrToStringAnsi( p );
-            return s;
+            return Marshal.PtrToStringAnsi( p );
             }
 
         // WxPalette
@@ -218,8 +216,7 @@ namespace NavSdk
             if (mo < 1 || mo > 12) mo = 1;
             if (y < 2006) y = 2006;
 
-            DateTime dt = new DateTime( y, mo, d, h, m, 0 );
-            return dt;
+            return new DateTime( y, mo, d, h, m, 0 );
             }
 
         public static int ToNavDateTime(DateTime dt)
@@ -251,8 +248,7 @@ namespace NavSdk
             {
             DateTime dt = FromNavDateTime( t );
             dt = dt.AddMinutes( (double)minutes );
-            int tt = ToNavDateTime( dt );
-            return tt;
+            return ToNavDateTime( dt );
             }
 
         public static string formatNavDateTimeEST(int d)
@@ -338,7 +334,7 @@ namespace NavSdk
                     nt = NavType.NAV_TYPE_RASTER | NavType.NAV_TYPE_0HOUR;
                     break;
                 default:
-                    if ((int)id >= 48 + 1 && (int)id <= 48 + 7)
+                    if ((int)id >= (int)NavPID.NAV_SURFACE_PRODUCT_ID + 1 && (int)id <= (int)NavPID.NAV_SURFACE_PRODUCT_ID + 7)
                         {
                         nt = NavType.NAV_TYPE_SURFACE;
                         }

@@ -149,8 +149,8 @@ namespace Torrimex.Navsuite.SharedLocalModules.Weather
         private string GetStringWaterTempInfo(double tempInC)
         {
             string strWaterTemp = LT.Get("Water Temperature");
-            string distString = string.Format(NauticalFormatProvider.Instance, "{0:ns.Temperature.+u[0]}", tempInC);
-            return string.Format("{0}:    {1}", strWaterTemp, distString);
+            string temperatureString = string.Format(NauticalFormatProvider.Instance, "{0:ns.Temperature.+u[0]}", tempInC);
+            return string.Format("{0}:    {1}", strWaterTemp, temperatureString);
         }
         #endregion
 
