@@ -74,18 +74,18 @@ namespace Torrimex.Navsuite.SharedLocalModules
 			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_ZGEOSCALE, _UnsharedSettings.ZScale);
 
 			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_QUALITY_MODE,CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewQualityModes.CM93_QUALITY_MODE_HIGH);
-			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_MAPBKGDPHOTO, (bool)false);
-			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_DEPTH_COLORS, (bool)true); // Color land
+			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_MAPBKGDPHOTO, false);
+			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_DEPTH_COLORS, true); // Color land
 
             // This controls whether topography is shown "under" the land
-            ((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_SHOWTOPO, (bool)_UnsharedSettings.PhotoOverlay);
+            ((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_SHOWTOPO, _UnsharedSettings.PhotoOverlay);
 
 			// Photo elimination settings - participate in ALL Views
-			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_DISABLEREPORJECT, (bool)true);
-			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_SETPHOTOEXTENTS, (bool)true);
-			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_MAPBKGDPHOTO, (bool)false);
+			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_DISABLEREPORJECT, true);
+			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_SETPHOTOEXTENTS, true);
+			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_MAPBKGDPHOTO, false);
 
-			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_NOTIFY_MSG, (int)NotifyMessage);
+			((CMapSDKInterop.CMGeo3DView.ICMGeo3DViewProperties)view).SetProperty(CMapSDKInterop.CMGeo3DView.eCM93Geo3DViewProperties.CM93_GEO3DVIEW_PROP_NOTIFY_MSG, NotifyMessage);
 
 			return view;
 		}

@@ -351,7 +351,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 return true;
             } catch {
                 // Ignore this fail because vadID == 194 doesn't exist in current database
-                return (vadID == 194);
+                return (vadID == Overlays.Bathymetric);
             }
         }
 
@@ -659,8 +659,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
                             LoadChartLayers();
                         }
 
-                        string chartSettings = Path.Combine(DataDirectoryHelper.CurrentSchemaCurrentPath(DataType.ChartOptions), "ChartSettings.xml");
-                        _LocalSettingsPath = chartSettings;
+                        _LocalSettingsPath = Path.Combine(DataDirectoryHelper.CurrentSchemaCurrentPath(DataType.ChartOptions), "ChartSettings.xml");
                         LoadChartSettings();
 
                         EventMediatorFacade.Subscribe(this, true);
@@ -689,10 +688,10 @@ namespace Torrimex.Navsuite.SharedLocalModules
 
             try
             {
-                object mapSetName, mapSetType;
-                _CM93Manager.GetDatabase(null, out mapSetName, out mapSetType);
-                _Database = (CM93v3Database)mapSetName;
-                _SupDataManager = mapSetName as ICM93v3GeoDatabaseSupplementaryDataManager;
+                object database, mapSetType;
+                _CM93Manager.GetDatabase(null, out database, out mapSetType);
+                _Database = (CM93v3Database)database;
+                _SupDataManager = database as ICM93v3GeoDatabaseSupplementaryDataManager;
 
                 if (_SupDataManager == null)
                 {
@@ -819,7 +818,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 return new VADInfo[0];
 
             // These VADIDs are not to be displayed (e.g. they are required to be on)
-            int[] filteredVADs = new int[] { 183, 184, 192 };
+            int[] filteredVADs = new int[] { Overlays.TidesCurrents, Overlays.PortsMarinas, Overlays.Photo };
 
             Dictionary<int, VADInfo> vadList = new Dictionary<int, VADInfo>();
             int[] vadIDs = new int[256];
@@ -1015,8 +1014,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
         [EventHandler(typeof(ShowBoatEventArgs), true)]
         public void OnShowBoat(bool show, string settingsID)
         {
-            ChartSettingsDispatcher ncsd = Dispatcher(settingsID);
-            ncsd.ShowBoat = show;
+            Dispatcher(settingsID).ShowBoat = show;
         }
 
         #endregion

@@ -60,7 +60,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
             else
             {
                 return new ChartOverlaySettings() { 
-                    VADs = new List<int> {183, 184, 185, 186, 188, 192, 193, -194} 
+                    VADs = new List<int> {Overlays.TidesCurrents, Overlays.PortsMarinas, Overlays.GMDSS, Overlays.SAR, Overlays.RoadsPOI, Overlays.Photo, Overlays.Terrain, -Overlays.Bathymetric} 
                 };
             }
         }

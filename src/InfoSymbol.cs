@@ -43,7 +43,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 
                 //Calculate some relevant points
                 Point[] location = new Point[4];
-                location[0] = new Point((int)Convert.ToInt32(rec.X), (int)Convert.ToInt32(rec.Y));
+                location[0] = new Point(Convert.ToInt32(rec.X), Convert.ToInt32(rec.Y));
                 location[0].X += delta;
                 location[0].Y += delta;
                 location[1] = new Point(location[0].X + (shiftedWidth), location[0].Y);
@@ -98,10 +98,10 @@ namespace Torrimex.Navsuite.SharedLocalModules
             return gp;
         }
 
-        private GraphicsPath FindPath(IGlobeContext g, GlobePoint _Pos, string _Text)
+        private GraphicsPath FindPath(IGlobeContext g, GlobePoint pos, string text)
         {
-            RectangleF re = new RectangleF(g.ToDev(_Pos),
-                                           g.Graphics.MeasureString(_Text, Font, new PointF(), System.Drawing.StringFormat.GenericDefault));
+            RectangleF re = new RectangleF(g.ToDev(pos),
+                                           g.Graphics.MeasureString(text, Font, new PointF(), System.Drawing.StringFormat.GenericDefault));
 
             return _RoundCorner ? FindPath(re, 10) : FindPath(re);
         }
@@ -227,8 +227,8 @@ namespace Torrimex.Navsuite.SharedLocalModules
 
             Point adjustedPos = RectUtils.Fit(clipRec, recPos);
 
-            GlobePoint _Pos = g.ToGlobe(adjustedPos);
-            _Path = FindPath(g, _Pos, Label);
+            GlobePoint pos = g.ToGlobe(adjustedPos);
+            _Path = FindPath(g, pos, Label);
 
             if (Border)
                 g.Graphics.DrawPath(g.Pen, _Path);
@@ -237,7 +237,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
                 g.Graphics.FillPath(g.Brush, _Path);
 
             g.Brush = (_Selected) ? res.GetSharedBrush(RadarTargetColorEnum.WhitePen) : res.GetSharedBrush(RadarTargetColorEnum.RedBrush);
-            g.DrawText(_Pos, Label, 1, 1);
+            g.DrawText(pos, Label, 1, 1);
 
             g.Restore(settings);
         }
