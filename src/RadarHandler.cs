@@ -988,9 +988,9 @@ namespace Torrimex.Navsuite.SharedLocalModules
 		private void SetGZ1Default()
 		{
 
-			int outer = Convert.ToInt32(this.GZ1Default.InnerInPercent * this._Range);
-			int inner = Convert.ToInt32(this.GZ1Default.OuterInPercent * this._Range);
-			_NRControl.SetGuardZone(0, Convert.ToByte(this.GZ1Default.NorthRelative), outer, inner, Convert.ToInt16(this.GZ1Default.Bearing * 10), Convert.ToInt16(this.GZ1Default.Width * 10));
+			int inner = Convert.ToInt32(this.GZ1Default.InnerInPercent * this._Range);
+			int outer = Convert.ToInt32(this.GZ1Default.OuterInPercent * this._Range);
+			_NRControl.SetGuardZone(0, Convert.ToByte(this.GZ1Default.NorthRelative), inner, outer, Convert.ToInt16(this.GZ1Default.Bearing * 10), Convert.ToInt16(this.GZ1Default.Width * 10));
 			_NRControl.SetGuardZoneOn(0, 1);
 
 		}
@@ -998,9 +998,9 @@ namespace Torrimex.Navsuite.SharedLocalModules
 		private void SetGZ2Default()
 		{
 
-			int outer = Convert.ToInt32(this.GZ2Default.InnerInPercent * this._Range);
-			int inner = Convert.ToInt32(this.GZ2Default.OuterInPercent * this._Range);
-			_NRControl.SetGuardZone(1, Convert.ToByte(this.GZ2Default.NorthRelative), outer, inner, Convert.ToInt16(this.GZ2Default.Bearing * 10), Convert.ToInt16(this.GZ2Default.Width * 10));
+			int inner = Convert.ToInt32(this.GZ2Default.InnerInPercent * this._Range);
+			int outer = Convert.ToInt32(this.GZ2Default.OuterInPercent * this._Range);
+			_NRControl.SetGuardZone(1, Convert.ToByte(this.GZ2Default.NorthRelative), inner, outer, Convert.ToInt16(this.GZ2Default.Bearing * 10), Convert.ToInt16(this.GZ2Default.Width * 10));
 			_NRControl.SetGuardZoneOn(1, 1);
 
 		}
@@ -2318,8 +2318,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 		{
 			set
 			{
-				int val = Convert.ToInt32(value);
-				this._OneSweepTime = val;
+				this._OneSweepTime = Convert.ToInt32(value);
 			}
 		}
 
@@ -2671,9 +2670,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 					changedUnits = DistanceUnitsLarge.NauticalMiles;
 					break;
 			}
-			var range = RangeInfo.GetValidRangeForChangedUnit(changedUnits, currentRange);
-			
-			Range = range;
+			Range = RangeInfo.GetValidRangeForChangedUnit(changedUnits, currentRange);
 		}
 
 		public void RangeUp()
@@ -2681,8 +2678,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 			lock (this)
 			{
 				if (_RangeBlocked) return;
-				double range = RangeInfo.GetNextUpRange(_Range);
-				Range = range;
+				Range = RangeInfo.GetNextUpRange(_Range);
 			}
 		}
 
@@ -2691,8 +2687,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 			lock (this)
 			{
 				if (_RangeBlocked) return;
-				double range = RangeInfo.GetNextDownRange(_Range);
-				Range = range;
+				Range = RangeInfo.GetNextDownRange(_Range);
 			}
 		}
 
@@ -2702,9 +2697,9 @@ namespace Torrimex.Navsuite.SharedLocalModules
 			{
 				if (_RadarSetup.Range == 0) return;
 				if (_RangeFactor == 0m) _RangeFactor = 1m;
-				double intRange = Convert.ToDouble(_RadarSetup.Range / _RangeFactor);
-				intRange = _RangeInMetersBy10 ? intRange / 10.0 : intRange;
-				this._Range = intRange;
+				double range = Convert.ToDouble(_RadarSetup.Range / _RangeFactor);
+				range = _RangeInMetersBy10 ? range / 10.0 : range;
+				this._Range = range;
 				EventMediatorFacade.Publish(new LocalRangeEventArgs(this._Range));
 			}
 		}

@@ -71,8 +71,8 @@ namespace Torrimex.Navsuite.SharedLocalModules
 						? str.Substring (m + 1) : "0";
 					
 					int deg = Int32.Parse(d);
-					bool p2 = deg >= 0;
-					return new Angle (deg, Int32.Parse (n), Int32.Parse (s), p2);
+					bool positive = deg >= 0;
+					return new Angle (deg, Int32.Parse (n), Int32.Parse (s), positive);
 				}
 				catch 
 				{
@@ -122,8 +122,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 		private static object String2Distance (object o)
 		{
 			String str = (String) o;
-			Distance d = Distance.Parse (str);
-			return d;
+			return Distance.Parse (str);
 		}
 	}
 }

@@ -56,7 +56,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
 
         public ISpoke Spoke(int i)
         {
-            return _Spokes[(int)i];
+            return _Spokes[i];
         }
 
         public GlobePoint VesselPosition

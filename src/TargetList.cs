@@ -223,7 +223,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
         {
             lock (_TargetList)
             {
-                if (this[key] != null) return ((Target)this[key]).Position;
+                if (this[key] != null) return this[key].Position;
                 return GlobePoint.Zero;
             }
 

@@ -318,19 +318,19 @@ namespace Torrimex.Navsuite.SharedLocalModules
                         showTrueVector = true;
                 }
 
-                TrackedTarget ai = _Target.TargetStruct;
+                TrackedTarget tt = _Target.TargetStruct;
                 Speed speed;
                 Angle dir;
 
                 if (showTrueVector)
                 {
-                    dir = Angle.Deg(ai.TrueCourse / 10d);
-                    speed = Speed.MetersPerSecond(ai.TrueSpeed / 10d);
+                    dir = Angle.Deg(tt.TrueCourse / 10d);
+                    speed = Speed.MetersPerSecond(tt.TrueSpeed / 10d);
                 }
                 else
                 {
-                    dir = Angle.Deg(ai.RelCourse / 10d);
-                    speed = Speed.MetersPerSecond(ai.RelSpeed / 10d);
+                    dir = Angle.Deg(tt.RelCourse / 10d);
+                    speed = Speed.MetersPerSecond(tt.RelSpeed / 10d);
                 }
 
                 // Dont draw speed vector if the speed is 0

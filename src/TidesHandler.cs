@@ -142,9 +142,9 @@ namespace Torrimex.Navsuite.SharedLocalModules
                     fs.Read(buf, 0, 20);
                     double lat = BitConverter.ToDouble(buf, 0);
                     double lon = BitConverter.ToDouble(buf, 8);
-                    float tide = BitConverter.ToSingle(buf, 16);
+                    float timeZone = BitConverter.ToSingle(buf, 16);
                     GlobePoint pos = new GlobePoint(lat, lon);
-                    tidePositions.Add(new TidePosition(guid, pos, tide));
+                    tidePositions.Add(new TidePosition(guid, pos, timeZone));
                 }
             }
             catch (Exception ex)

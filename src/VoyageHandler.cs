@@ -38,7 +38,7 @@ namespace Torrimex.Navsuite.SharedLocalModules
           
           private Torrimex.Navsuite.Geo.Distance _WptArrivalDist;
           
-          private long _DataTimeOut = Torrimex.Navsuite.Common.AppSettingsHelper.PositionTimeOut * 10000L;
+          private long _DataTimeOut = Torrimex.Navsuite.Common.AppSettingsHelper.PositionTimeOut * TimeSpan.TicksPerMillisecond;
           private Torrimex.Navsuite.Common.PosAccept _PosAcceptLevel = Torrimex.Navsuite.Common.AppSettingsHelper.PositionAcceptanceLevel;
 
           private bool _NavigatingBeyond;
