@@ -343,26 +343,26 @@ namespace SharedLocalModules.Tests
       SendState(4, new RadarConfiguration { ZeroBearingOffset = 50, ParkPosition = 1 });
       Assert.True(WaitFor(() => Radar.Range == 1852 && Radar.ParkPosition == 1 && Radar.GZ1On == 0));
 
-      using (var radio = new CommandPort(Port("RadarControl")))
+      using (var radar = new CommandPort(Port("RadarControl")))
       using (var events = new Recorder())
       {
         switch (call)
         {
           case "Range":
             Radar.Range = 3704;
-            Assert.Equal(Int(9260), radio.Expect(12));
+            Assert.Equal(Int(9260), radar.Expect(12));
             break;
           case "RangeOverMax":
             Radar.Range = 96 * 1852;
-            Assert.Equal(Int(88896), radio.Expect(12));
+            Assert.Equal(Int(88896), radar.Expect(12));
             break;
           case "RangeUp":
             Radar.RangeUp();
-            Assert.Equal(Int(6945), radio.Expect(12));
+            Assert.Equal(Int(6945), radar.Expect(12));
             break;
           case "RangeDown":
             Radar.RangeDown();
-            Assert.Equal(Int(3472), radio.Expect(12));
+            Assert.Equal(Int(3472), radar.Expect(12));
             break;
           case "UnitChanged":
             // 2000 m on display: to the nearest step of the current unit (1 NM)
@@ -372,99 +372,99 @@ namespace SharedLocalModules.Tests
             Assert.True(WaitFor(() => Radar.Range == 2000));
             EventMediatorFacade.Publish(new LocalUnitFormatChangedEventArgs("Speed"));
             EventMediatorFacade.Publish(new LocalUnitFormatChangedEventArgs("DistanceLarge"));
-            Assert.Equal(Int(4630), radio.Expect(12));
-            Assert.Null(radio.Expect(12, 300));
+            Assert.Equal(Int(4630), radar.Expect(12));
+            Assert.Null(radar.Expect(12, 300));
             break;
           case "Standby":
             Radar.Status = RadarStatusEnum.Standby;
-            Assert.Equal(new byte[] { 1 }, radio.Expect(10));
-            Assert.Equal(new byte[] { 0 }, radio.Expect(11));
+            Assert.Equal(new byte[] { 1 }, radar.Expect(10));
+            Assert.Equal(new byte[] { 0 }, radar.Expect(11));
             break;
           case "Off":
             Radar.Status = RadarStatusEnum.Off;
-            Assert.Equal(new byte[] { 0 }, radio.Expect(11));
-            Assert.Equal(new byte[] { 0 }, radio.Expect(10));
+            Assert.Equal(new byte[] { 0 }, radar.Expect(11));
+            Assert.Equal(new byte[] { 0 }, radar.Expect(10));
             break;
           case "Gain":
             Radar.GainValue = 200;
-            Assert.Equal(new byte[] { 1, 200 }, radio.Expect(13));
+            Assert.Equal(new byte[] { 1, 200 }, radar.Expect(13));
             break;
           case "GainMode":
             // manual gain: with the last manual gain of the radar settings (128)
             Radar.GainMode = 2;
-            Assert.Equal(new byte[] { 2, 128 }, radio.Expect(13));
+            Assert.Equal(new byte[] { 2, 128 }, radar.Expect(13));
             break;
           case "Sea":
             Radar.STCSeaValue = 90;
-            Assert.Equal(new byte[] { 2, 90 }, radio.Expect(14));
+            Assert.Equal(new byte[] { 2, 90 }, radar.Expect(14));
             break;
           case "SeaMode":
             Radar.STCSeaMode = 3;
-            Assert.Equal(new byte[] { 3, 64 }, radio.Expect(14));
+            Assert.Equal(new byte[] { 3, 64 }, radar.Expect(14));
             break;
           case "Rain":
             Radar.STCRainValue = 40;
-            Assert.Equal(new byte[] { 0, 40 }, radio.Expect(15));
+            Assert.Equal(new byte[] { 0, 40 }, radar.Expect(15));
             break;
           case "RainMode":
             Radar.STCRainMode = 2;
-            Assert.Equal(new byte[] { 2, 32 }, radio.Expect(15));
+            Assert.Equal(new byte[] { 2, 32 }, radar.Expect(15));
             break;
           case "IR":
             Radar.IR = 3;
-            Assert.Equal(new byte[] { 3 }, radio.Expect(16));
+            Assert.Equal(new byte[] { 3 }, radar.Expect(16));
             break;
           case "GuardZone":
             Radar.SetGuardZone(1, 1, 100, 900, 450, 300);
-            Assert.Equal(Udp.Bytes(w => { w.Write((byte)1); w.Write((byte)1); w.Write(100); w.Write(900); w.Write((short)450); w.Write((short)300); }), radio.Expect(30));
+            Assert.Equal(Udp.Bytes(w => { w.Write((byte)1); w.Write((byte)1); w.Write(100); w.Write(900); w.Write((short)450); w.Write((short)300); }), radar.Expect(30));
             break;
           case "GuardZoneOn":
             // zone 1 ends at 1500 m, inside the 1852 m range: switched on as it is
             Radar.GZ1On = 1;
-            Assert.Equal(new byte[] { 0, 1 }, radio.Expect(31));
-            Assert.Null(radio.Expect(30, 300));
+            Assert.Equal(new byte[] { 0, 1 }, radar.Expect(31));
+            Assert.Null(radar.Expect(30, 300));
             break;
           case "GuardZoneOnOutOfRange":
             // zone 2 is empty: its default (60 % to 70 % of the range, 60 degrees wide) is set and switched on
             Radar.GZ2On = 1;
-            Assert.Equal(Udp.Bytes(w => { w.Write((byte)1); w.Write((byte)0); w.Write(1111); w.Write(1296); w.Write((short)0); w.Write((short)600); }), radio.Expect(30));
-            Assert.Equal(new byte[] { 1, 1 }, radio.Expect(31));
+            Assert.Equal(Udp.Bytes(w => { w.Write((byte)1); w.Write((byte)0); w.Write(1111); w.Write(1296); w.Write((short)0); w.Write((short)600); }), radar.Expect(30));
+            Assert.Equal(new byte[] { 1, 1 }, radar.Expect(31));
             break;
           case "GZSensitivity":
             Radar.GZSensitivity = 100;
-            Assert.Equal(new byte[] { 100 }, radio.Expect(33));
+            Assert.Equal(new byte[] { 100 }, radar.Expect(33));
             break;
           case "GZAlarm":
             Radar.GuardZone2AlarmSetup = 1;
-            Assert.Equal(Udp.Bytes(w => { w.Write((byte)1); w.Write(1); }), radio.Expect(32));
+            Assert.Equal(Udp.Bytes(w => { w.Write((byte)1); w.Write(1); }), radar.Expect(32));
             break;
           case "ZeroBearingWraps":
             Radar.ZeroBearingChanged(false, 6);
-            Assert.Equal(BitConverter.GetBytes((ushort)3590), radio.Expect(21));
+            Assert.Equal(BitConverter.GetBytes((ushort)3590), radar.Expect(21));
             break;
           case "ZeroRangeWraps":
             Radar.ZeroRangeOffsetChanged(false, 1);
-            Assert.Equal(Int(255), radio.Expect(22));
+            Assert.Equal(Int(255), radar.Expect(22));
             break;
           case "CancelZeroBearing":
             Radar.SetZeroBearingOffsetPresetValue();
             Radar.ZeroBearingChanged(true, 1);
-            Assert.Equal(BitConverter.GetBytes((ushort)60), radio.Expect(21));
+            Assert.Equal(BitConverter.GetBytes((ushort)60), radar.Expect(21));
             Assert.Equal(60, GlobalProperties.Instance.RadarZeroAzimuth);
             Radar.CancelZeroBearingOffset();
-            Assert.Equal(BitConverter.GetBytes((ushort)50), radio.Expect(21));
+            Assert.Equal(BitConverter.GetBytes((ushort)50), radar.Expect(21));
             break;
           case "Park":
             Radar.ParkPosition = 900;
-            Assert.Equal(Int(900), radio.Expect(20));
+            Assert.Equal(Int(900), radar.Expect(20));
             break;
           case "Antenna":
             Radar.AntennaHeight = 5;
-            Assert.Equal(Int(5), radio.Expect(23));
+            Assert.Equal(Int(5), radar.Expect(23));
             break;
           case "FactoryDefaults":
             Radar.SetFactoryDefaults();
-            Assert.Equal(new byte[0], radio.Expect(6));
+            Assert.Equal(new byte[0], radar.Expect(6));
             Assert.Single(events.Of("LocalDefaults"));
             break;
         }
@@ -772,33 +772,33 @@ namespace SharedLocalModules.Tests
 
       void Add(string name, object[] payload) { lock (_Events) { _Events.Add(new KeyValuePair<string, object[]>(name, payload)); } }
 
-      [EventHandler(typeof(RadarBearingModeEventArgs))] void A1(object[] p) { Add("BearingMode", p); }
-      [EventHandler(typeof(LocalStatusEventArgs))] void A2(object[] p) { Add("Status", p); }
-      [EventHandler(typeof(LocalRangeEventArgs))] void A3(object[] p) { Add("Range", p); }
-      [EventHandler(typeof(LocalGainEventArgs))] void A4(object[] p) { Add("Gain", p); }
-      [EventHandler(typeof(LocalControlGainEventArgs))] void D1(object[] p) { Add("ControlGain", p); }
-      [EventHandler(typeof(LocalControlSTCSeaEventArgs))] void D2(object[] p) { Add("ControlSTCSea", p); }
-      [EventHandler(typeof(LocalSTCSeaEventArgs))] void A5(object[] p) { Add("STCSea", p); }
-      [EventHandler(typeof(LocalFTCEventArgs))] void A6(object[] p) { Add("FTC", p); }
-      [EventHandler(typeof(LocalControlFTCEventArgs))] void A7(object[] p) { Add("ControlFTC", p); }
-      [EventHandler(typeof(LocalInterferenceRejectEventArgs))] void A8(object[] p) { Add("IR", p); }
-      [EventHandler(typeof(LocalTargetExpansionEventArgs))] void A9(object[] p) { Add("TargetExpansion", p); }
-      [EventHandler(typeof(LocalCoarseTuneEventArgs))] void B1(object[] p) { Add("CoarseTune", p); }
-      [EventHandler(typeof(LocalFineTuneEventArgs))] void B2(object[] p) { Add("FineTune", p); }
-      [EventHandler(typeof(LocalControlTuneEventArgs))] void B3(object[] p) { Add("ControlTune", p); }
-      [EventHandler(typeof(LocalGZSetupEventArgs))] void B4(object[] p) { Add("GZSetup", p); }
-      [EventHandler(typeof(LocalGZAlarmEventArgs))] void B5(object[] p) { Add("GZAlarm", p); }
-      [EventHandler(typeof(LocalGZSensetivityEventArgs))] void B6(object[] p) { Add("GZSensitivity", p); }
-      [EventHandler(typeof(LocalBearingOffsetChangedEventArgs))] void B7(object[] p) { Add("BearingOffset", p); }
-      [EventHandler(typeof(LocalRangeOffsetChangedEventArgs))] void B8(object[] p) { Add("RangeOffset", p); }
-      [EventHandler(typeof(LocalWarmRemainInSecChangedEventArgs))] void B9(object[] p) { Add("WarmRemain", p); }
-      [EventHandler(typeof(RadarTTEnabledEventArgs))] void C1(object[] p) { Add("TTEnabled", p); }
-      [EventHandler(typeof(LocalNoSpokesDataEventArgs))] void C2(object[] p) { Add("NoSpokes", p); }
-      [EventHandler(typeof(LocalSimulateModeChangedEventArgs))] void C3(object[] p) { Add("Simulate", p); }
-      [EventHandler(typeof(LocalMultipleInstancesResponseEventArgs))] void C4(object[] p) { Add("Instances", p); }
-      [EventHandler(typeof(MultipleInstancesRequestEventArgs))] void C5(object[] p) { Add("InstancesRequest", p); }
-      [EventHandler(typeof(LocalGainRangeRiderModeChangedEventArgs))] void C6(object[] p) { Add("GainRider", p); }
-      [EventHandler(typeof(RadarSetLocalDefaultSettingsEventArgs))] void C7(object[] p) { Add("LocalDefaults", p); }
+      [EventHandler(typeof(RadarBearingModeEventArgs))] void OnBearingMode(object[] p) { Add("BearingMode", p); }
+      [EventHandler(typeof(LocalStatusEventArgs))] void OnStatus(object[] p) { Add("Status", p); }
+      [EventHandler(typeof(LocalRangeEventArgs))] void OnRange(object[] p) { Add("Range", p); }
+      [EventHandler(typeof(LocalGainEventArgs))] void OnGain(object[] p) { Add("Gain", p); }
+      [EventHandler(typeof(LocalControlGainEventArgs))] void OnControlGain(object[] p) { Add("ControlGain", p); }
+      [EventHandler(typeof(LocalControlSTCSeaEventArgs))] void OnControlSTCSea(object[] p) { Add("ControlSTCSea", p); }
+      [EventHandler(typeof(LocalSTCSeaEventArgs))] void OnSTCSea(object[] p) { Add("STCSea", p); }
+      [EventHandler(typeof(LocalFTCEventArgs))] void OnFTC(object[] p) { Add("FTC", p); }
+      [EventHandler(typeof(LocalControlFTCEventArgs))] void OnControlFTC(object[] p) { Add("ControlFTC", p); }
+      [EventHandler(typeof(LocalInterferenceRejectEventArgs))] void OnIR(object[] p) { Add("IR", p); }
+      [EventHandler(typeof(LocalTargetExpansionEventArgs))] void OnTargetExpansion(object[] p) { Add("TargetExpansion", p); }
+      [EventHandler(typeof(LocalCoarseTuneEventArgs))] void OnCoarseTune(object[] p) { Add("CoarseTune", p); }
+      [EventHandler(typeof(LocalFineTuneEventArgs))] void OnFineTune(object[] p) { Add("FineTune", p); }
+      [EventHandler(typeof(LocalControlTuneEventArgs))] void OnControlTune(object[] p) { Add("ControlTune", p); }
+      [EventHandler(typeof(LocalGZSetupEventArgs))] void OnGZSetup(object[] p) { Add("GZSetup", p); }
+      [EventHandler(typeof(LocalGZAlarmEventArgs))] void OnGZAlarm(object[] p) { Add("GZAlarm", p); }
+      [EventHandler(typeof(LocalGZSensetivityEventArgs))] void OnGZSensitivity(object[] p) { Add("GZSensitivity", p); }
+      [EventHandler(typeof(LocalBearingOffsetChangedEventArgs))] void OnBearingOffset(object[] p) { Add("BearingOffset", p); }
+      [EventHandler(typeof(LocalRangeOffsetChangedEventArgs))] void OnRangeOffset(object[] p) { Add("RangeOffset", p); }
+      [EventHandler(typeof(LocalWarmRemainInSecChangedEventArgs))] void OnWarmRemain(object[] p) { Add("WarmRemain", p); }
+      [EventHandler(typeof(RadarTTEnabledEventArgs))] void OnTTEnabled(object[] p) { Add("TTEnabled", p); }
+      [EventHandler(typeof(LocalNoSpokesDataEventArgs))] void OnNoSpokes(object[] p) { Add("NoSpokes", p); }
+      [EventHandler(typeof(LocalSimulateModeChangedEventArgs))] void OnSimulate(object[] p) { Add("Simulate", p); }
+      [EventHandler(typeof(LocalMultipleInstancesResponseEventArgs))] void OnInstances(object[] p) { Add("Instances", p); }
+      [EventHandler(typeof(MultipleInstancesRequestEventArgs))] void OnInstancesRequest(object[] p) { Add("InstancesRequest", p); }
+      [EventHandler(typeof(LocalGainRangeRiderModeChangedEventArgs))] void OnGainRider(object[] p) { Add("GainRider", p); }
+      [EventHandler(typeof(RadarSetLocalDefaultSettingsEventArgs))] void OnLocalDefaults(object[] p) { Add("LocalDefaults", p); }
     }
 
     struct SpokeInfo
